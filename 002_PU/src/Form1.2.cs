@@ -1432,6 +1432,67 @@ namespace PU
       }
 
     }//void serialPort1_DataReceived(object sender, SerialDataReceivedEventArgs e)   
+
+    /// <summary>
+    /// Поток контроля связи: раз в 250 мс считает опрос без принятых байтов и показывает в
+    /// строке состояния, есть ли связь с прибором. Завершается, когда окно закрывается.
+    /// </summary>
+    private void Transmission(object form)
+    {
+      Form1 main = (Form1)form;
+      while (true)
+      {
+        Monitor.Enter(lockerStop);
+        bool bStop = m_bStop;
+        Monitor.Exit(lockerStop);
+        if (bStop)
+        {
+          return;
+        }
+
+        bool bOpen = serialPort1.IsOpen;
+        bool bLink = false;
+        Monitor.Enter(locker);
+        if (!bOpen)
+        {
+          nCountConnecting = 0;
+          nCountNotConnecting = 0;
+        }
+        else
+        {
+          // Две секунды без байтов от прибора - связи нет, кадры считаются заново.
+          nCountNotConnecting++;
+          if (nCountNotConnecting > 8)
+          {
+            nCountConnecting = 0;
+          }
+
+          bLink = nCountConnecting > 0;
+        }
+
+        Monitor.Exit(locker);
+
+        string text = !bOpen ? "Порт закрыт" : bLink ? "Связь с прибором есть" : "Нет связи";
+        System.Drawing.Color color = bLink ? System.Drawing.Color.FromArgb(0, 128, 0) : System.Drawing.Color.FromArgb(255, 0, 0);
+        try
+        {
+          if (main.IsHandleCreated && !main.IsDisposed)
+          {
+            main.BeginInvoke((MethodInvoker)delegate
+            {
+              toolStripStatusLabel5.Text = text;
+              toolStripStatusLabel5.ForeColor = color;
+            });
+          }
+        }
+        catch (InvalidOperationException)
+        {
+          // окно закрылось между проверкой и вызовом
+        }
+
+        Thread.Sleep(250);
+      }
+    }
     #endregion События формы
   }//Form1
 }

@@ -93,9 +93,9 @@ namespace PU
                     {
                         Data.SetTypeKey(l, k1.Key);
                        
-                        // Row 7 holds the level flag. The 8 rows from usOffsetForShKeyPU hold the
-                        // zone links, and hidden rows are written as false.
-                        dataGridView6.Rows[7].Cells[l].Value = k1.bUpLevel;
+                        // The row above usOffsetForShKeyPU holds the level flag. The 8 rows from
+                        // usOffsetForShKeyPU hold the zone links, and hidden rows are written as false.
+                        dataGridView6.Rows[State.usOffsetForShKeyPU - 1].Cells[l].Value = k1.bUpLevel;
                        
                         for (g1 = 0; g1 < 8; g1++)
                         {
@@ -371,6 +371,44 @@ namespace PU
             State.bOpenWindow = true;
         }
 
+        private void toolStripButton2_Click(object sender, EventArgs e)
+        {
+            EndEditDataGride();
+
+            // Writing starts from the first address, like reading, but the grids keep what they hold.
+            State.m_nMaxRowsSaveOrLoadConfig = 225;
+            ReadConfig = new DialogMessage();
+            ReadConfig.progressBar1.Step = 1;
+            ReadConfig.progressBar1.Maximum = 100;
+            ReadConfig.TopMost = true;
+
+            ReadConfig.Show();
+            State.lShowRecord = 0;
+            State.nSaveOldStateIndexDevice125 = -1;
+            State.bSaveConfig = true;
+            State.nNumberSh = 40;
+            State.bOpenWindow = true;
+        }
+
+        private void toolStripButton3_Click(object sender, EventArgs e)
+        {
+            // The log is read from the newest record's address, which the panel's status frames give.
+            dataGridView7.Rows.Clear();
+            LogDialog = new DialogMessage();
+            LogDialog.Text = "Чтение журнала";
+            LogDialog.progressBar1.Step = 1;
+            LogDialog.progressBar1.Maximum = Control.MAX_SHOW_RECORD;
+            LogDialog.TopMost = true;
+
+            LogDialog.Show();
+            Control.SetActionControlButton(toolStrip1, TypWindows.Log, true, null, TypeActionForControl.Enable, null, null, null);
+            State.lShowRecord = 0;
+            State.bMessageError = false;
+            m_lCounter = 0;
+            State.bTransledLog = true;
+            State.bReadLog = true;
+        }
+
         private void toolStripButton9_Click(object sender, EventArgs e)
         {
 
@@ -400,10 +438,10 @@ namespace PU
             SplitContainer aaa = (SplitContainer)sender;
 
             // Reads the non-public field resizeCalled of the framework's SplitContainer. When it
-            // is false the splitter was dragged directly, so the new position becomes the one to
-            // keep. GetField returns null if that field does not exist, and GetValue then throws.
-            object isResizeCalled = aaa.GetType().GetField("resizeCalled", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public).GetValue(aaa);
-            if ((bool)isResizeCalled == false)
+            // is false, or the framework has no such field (Mono), the splitter was dragged
+            // directly, so the new position becomes the one to keep.
+            FieldInfo isResizeCalled = aaa.GetType().GetField("resizeCalled", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public);
+            if (isResizeCalled == null || (bool)isResizeCalled.GetValue(aaa) == false)
             {
                 m_nSplitPixel = e.SplitX;
                 return;
@@ -658,6 +696,238 @@ namespace PU
             Info.label12.Text=aaa.nNumberRevisionHardware.ToString();
 
             Info.ShowDialog();
+        }
+
+        private void toolStripButton1_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                if (serialPort1.IsOpen)
+                {
+                    serialPort1.Close();
+                    toolStripButton1.Image = imageList1.Images[0];
+                    toolStripButton1.Text = "Подключить";
+                    return;
+                }
+
+                if (toolStripComboBox1.SelectedItem == null)
+                {
+                    return;
+                }
+
+                // Frames that waited in the port before it was opened are stale, so they are dropped.
+                serialPort1.PortName = toolStripComboBox1.SelectedItem.ToString();
+                serialPort1.Open();
+                serialPort1.DiscardInBuffer();
+                ReadInfo.Clear();
+                toolStripButton1.Image = imageList1.Images[1];
+                toolStripButton1.Text = "Отключить";
+            }
+            catch (Exception ex)
+            {
+                CError.WriteErrorFile(ex, true);
+                MessageBox.Show(ex.Message, "COM-порт", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        private void timer1_Tick(object sender, EventArgs e)
+        {
+            // Mono never raises SerialPort.DataReceived, so there the timer hands the received
+            // bytes to its handler, one call at a time.
+            if (m_bTimerRead || Type.GetType("Mono.Runtime") == null)
+            {
+                return;
+            }
+
+            m_bTimerRead = true;
+            try
+            {
+                if (serialPort1.IsOpen && serialPort1.BytesToRead > 0)
+                {
+                    serialPort1_DataReceived(serialPort1, null);
+                }
+            }
+            catch (Exception ex)
+            {
+                CError.WriteErrorFile(ex, true);
+            }
+            finally
+            {
+                m_bTimerRead = false;
+            }
+        }
+
+        private void Form1_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            lock (lockerStop)
+            {
+                m_bStop = true;
+            }
+
+            timer1.Enabled = false;
+            if (serialPort1.IsOpen)
+            {
+                serialPort1.Close();
+            }
+        }
+
+        private void tabControl1_MouseClick(object sender, MouseEventArgs e)
+        {
+            // The buttons of the selected page are enabled, those of the other page are not.
+            bool bLog = tabControl1.SelectedIndex == tabControl1.TabPages.IndexOf(tabPage1);
+            Control.SetActionControlButton(toolStrip1, TypWindows.Log, !bLog, null, TypeActionForControl.Enable, null, null, null);
+            Control.SetActionControlButton(toolStrip1, TypWindows.Stuff_ReadData, bLog, null, TypeActionForControl.Enable, null, null, null);
+        }
+
+        private void treeView1_AfterSelect(object sender, TreeViewEventArgs e)
+        {
+            // Nodes 0-5 show dataGridView1-6, the phone and GSM nodes (6, 7) dataGridView8 and 9.
+            int nGrid = (e.Node.Index < 6) ? e.Node.Index : e.Node.Index + 1;
+            for (int i = 0; i < ListDataGrid.Count; i++)
+            {
+                if (i != 6)
+                {
+                    ListDataGrid[i].Visible = (i == nGrid);
+                }
+            }
+        }
+
+        private void EndEditDataGride()
+        {
+            foreach (DataGridView grid in ListDataGrid)
+            {
+                grid.EndEdit();
+            }
+        }
+
+        private void dataGridView2_CurrentCellDirtyStateChanged(object sender, EventArgs e)
+        {
+            // A line's device is taken as soon as it is picked in the list.
+            if (dataGridView2.IsCurrentCellDirty)
+            {
+                dataGridView2.CommitEdit(DataGridViewDataErrorContexts.Commit);
+            }
+        }
+
+        private void dataGridView2_CellValueChanged(object sender, DataGridViewCellEventArgs e)
+        {
+            // The constructor fills the grids before ListDataGrid holds all nine.
+            if (e.RowIndex < 0 || ListDataGrid == null || ListDataGrid.Count < 9)
+            {
+                return;
+            }
+
+            int nSubType = Array.IndexOf(DescriptionTypDevice.NameTypeDevicePU, dataGridView2.Rows[e.RowIndex].Cells[0].Value as string);
+            if (nSubType < 0)
+            {
+                return;
+            }
+
+            // A line read from the panel keeps its own type when its name is the one shown.
+            if (Data.GetCodeSubTypeDeviceInputLinePU(e.RowIndex) != nSubType)
+            {
+                TypeDeviceInputLineGMPU type = TypeDeviceInputLineGMPU.ПУС;
+                switch ((TypeSubTypeDevicePU)nSubType)
+                {
+                    case TypeSubTypeDevicePU.ПУ: type = TypeDeviceInputLineGMPU.ПУ; break;
+                    case TypeSubTypeDevicePU.ПЦН: type = TypeDeviceInputLineGMPU.ПЦН; break;
+                    case TypeSubTypeDevicePU.GSM: type = TypeDeviceInputLineGMPU.InAlpha; break;
+                    case TypeSubTypeDevicePU.Сирена: type = TypeDeviceInputLineGMPU.RIO; break;
+                    case TypeSubTypeDevicePU.БРО: type = TypeDeviceInputLineGMPU.OS1; break;
+                    case TypeSubTypeDevicePU.Клавиатура: type = TypeDeviceInputLineGMPU.DIO; break;
+                }
+
+                Data.SetTypeDeviceInputLinePU(e.RowIndex, type);
+                Data.InitTypeRelayForDevice(e.RowIndex, type);
+                Data.InitTypeKeyForDevice(e.RowIndex, type);
+            }
+
+            int nRelay = 0, nKey = 0;
+            for (int i = 1; i < 20; i++)
+            {
+                nRelay += Data.GetTypeRelayForDevice(i).Count();
+                nKey += Data.GetTypeKeyForDevice(i).Count();
+            }
+
+            ListData[INDEX_FOR_AMOUNT_RELAY_PU] = Math.Min(nRelay, NUMBER_RELAY_PU);
+            ListData[INDEX_FOR_AMOUNT_KEY_PU] = Math.Min(nKey, NUMBER_KEY_PU);
+            UpdateStatusRelay();
+            UpdateStatusKey();
+
+            if (Data.IsCheckGSMDevice(TypeDeviceGM.PU))
+            {
+                Control.AddItemsModulAutoCall(treeView1, 6);
+            }
+            else
+            {
+                DeleteItemsModulAutoCall();
+            }
+        }
+
+        private void dataGridView5_CellMouseClick(object sender, DataGridViewCellMouseEventArgs e)
+        {
+            m_RowIndex = e.RowIndex;
+            m_ColumnIndex = e.ColumnIndex;
+            if (e.RowIndex < 1 || e.ColumnIndex < 0)
+            {
+                return;
+            }
+
+            try
+            {
+                dataGridView5.EndEdit();
+                if (e.RowIndex < 7)
+                {
+                    // The function row clicked becomes the column's one function.
+                    Data.SetTypeRelay(e.ColumnIndex, (TypeRelayDevice)(e.RowIndex - 1));
+                    dataGridView5.Rows[0].Cells[e.ColumnIndex].Value = Data.GetTypeRelayTextReduction(e.ColumnIndex);
+                    Data.UpdateStateRelay(dataGridView5, TypeDeviceGM.PU, TypeMAGLine.Serial, 0);
+                }
+                else if (e.RowIndex >= State.usOffsetForShReleayPU && !AccessCheckForRelay())
+                {
+                    dataGridView5.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = false;
+                }
+            }
+            catch (Exception ex)
+            {
+                CError.WriteErrorFile(ex, true);
+            }
+        }
+
+        private void dataGridView6_CellMouseClick(object sender, DataGridViewCellMouseEventArgs e)
+        {
+            m_RowIndex = e.RowIndex;
+            m_ColumnIndex = e.ColumnIndex;
+            if (e.RowIndex < 1 || e.ColumnIndex < 0)
+            {
+                return;
+            }
+
+            try
+            {
+                dataGridView6.EndEdit();
+                if (e.RowIndex < State.usOffsetForShKeyPU - 1)
+                {
+                    // The type row clicked becomes the column's one type.
+                    Data.SetTypeKey(e.ColumnIndex, (TypeKeyDevice)(e.RowIndex - 1));
+                    dataGridView6.Rows[0].Cells[e.ColumnIndex].Value = Data.GetTypeKeyTextReduction(e.ColumnIndex);
+                    Data.UpdateStateKey(dataGridView6, TypeDeviceGM.PU, TypeMAGLine.Serial, 0);
+                }
+                else if (e.RowIndex >= State.usOffsetForShKeyPU)
+                {
+                    bool bOld = false;
+                    Data.UpdateSettingKey(dataGridView6.Columns[e.ColumnIndex].HeaderCell.Value.ToString(), (bool)dataGridView6.Rows[e.RowIndex].Cells[e.ColumnIndex].Value, e.RowIndex, 0, ref bOld);
+                    if (!AccessCheckForKey())
+                    {
+                        // AccessCheckForKey keeps the block's own zone checked.
+                        dataGridView6.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = true;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                CError.WriteErrorFile(ex, true);
+            }
         }
 
         protected override void Dispose(bool disposing)

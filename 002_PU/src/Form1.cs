@@ -75,6 +75,111 @@ namespace PU
 
     private LightComPort Light = LightComPort.Adapter;
 
+    /// <summary>
+    /// Данные прибора
+    /// </summary>
+    private ReadData Data;
+
+    /// <summary>
+    /// Порты и кадр подтверждения
+    /// </summary>
+    private CConfigPort Port;
+
+    /// <summary>
+    /// Принятые и еще не разобранные байты
+    /// </summary>
+    private List<byte> ReadInfo;
+
+    /// <summary>
+    /// Таблицы: индекс - номер таблицы минус один
+    /// </summary>
+    private List<DataGridView> ListDataGrid;
+
+    /// <summary>
+    /// Размеры таблиц (порядок - в конструкторе)
+    /// </summary>
+    private List<int> ListData;
+
+    private CFindDescriptio Descrip;
+
+    /// <summary>
+    /// Окно чтения и записи настроек
+    /// </summary>
+    private DialogMessage ReadConfig;
+
+    /// <summary>
+    /// Окно чтения журнала
+    /// </summary>
+    private DialogMessage LogDialog;
+
+    private Form1 m_form;
+
+    /// <summary>
+    /// Поток контроля связи
+    /// </summary>
+    private Thread ThDataTransmission;
+
+    private object locker = new object();
+    private object lockerStop = new object();
+
+    /// <summary>
+    /// Если TRUE прием остановлен (окно закрывается)
+    /// </summary>
+    private bool m_bStop = false;
+
+    /// <summary>
+    /// Принятые кадры и опросы потока связи без принятых байтов
+    /// </summary>
+    private int nCountConnecting = 0;
+    private int nCountNotConnecting = 0;
+
+    private long m_lCounter = 0;
+    private int m_RowIndex = -1;
+    private int m_ColumnIndex = -1;
+    private bool m_bResizeUser = false;
+    private int m_nSplitPixel = 200;
+    private int m_CountMoreRelay = 0;
+    private int m_CountKeyBoard = 0;
+    private int m_CountPortAccess = 0;
+
+    /// <summary>
+    /// Если TRUE таймер передает принятые байты обработчику приема
+    /// </summary>
+    private bool m_bTimerRead = false;
+
+    private delegate void OnToolStrip(ToolStrip TexForChange, string moreText, Form1 form, int nIndex);
+
+    private const int PORTOCOL = ReadData.PORTOCOL;
+    private const int ANSVER_FOR_POWER_MODULE = ReadData.ANSVER_FOR_POWER_MODULE;
+    private const int SERVER_POWER_MODULE = ReadData.SERVER_POWER_MODULE;
+    private const int PAKET_TO_POWER_MODULE = ReadData.PAKET_TO_POWER_MODULE;
+    private const int CHECK_SYMBOLS = ReadData.CHECK_SYMBOLS;
+    private const int LENGH_ONE_WINPU = 3;
+    private const byte COMMAND_GET_CONFIG = ReadData.COMMAND_GET_CONFIG;
+    private const byte COMMAND_SET_CONFIG = ReadData.COMMAND_SET_CONFIG;
+    private const byte COMMAND_GET_TOUCH_MEMORY = ReadData.COMMAND_GET_TOUCH_MEMORY;
+    private const byte COMMAND_SET_TOUCH_MEMORY_KEY = ReadData.COMMAND_SET_TOUCH_MEMORY_KEY;
+    private const byte COMMAND_DELETE_TOUCH_MEMORY = ReadData.COMMAND_DELETE_TOUCH_MEMORY;
+    private const byte COMMAND_GET_NEW_LOG = ReadData.COMMAND_GET_NEW_LOG;
+    private const int ONLY_GSM_SETTING = ReadData.ONLY_GSM_SETTING;
+    private const int FirstColumnDataGridView = 0;
+    private const int ThreeColumnDataGridView = 3;
+    private const int FourColumnDataGridView = 4;
+    private const int FiveColumnDataGridView = 5;
+    private const int INDEX_FOR_AMOUNT_RELAY_PU = 1;
+    private const int INDEX_FOR_AMOUNT_KEY_PU = 4;
+    private const int NUMBER_KEY_PU = 36;
+    private const int NUMBER_RELAY_PU = 35;
+    private const int MAX_INPUT_LINE_PU = 8;
+    private const int INDEX_SENSOR_125 = 1;
+    private const int FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_KEY_PU = ReadData.FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_KEY_PU;
+    private const int FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU = ReadData.FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU;
+    private const int FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_146LCDZP_PU = ReadData.FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_146LCDZP_PU;
+    private const int FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_NUMBER_TELEPHONE_PU = ReadData.FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_NUMBER_TELEPHONE_PU;
+    private const int FIRST_ADDRESS_READ_PARAMETERS_CONTROL_TELEPHONE_PU = ReadData.FIRST_ADDRESS_READ_PARAMETERS_CONTROL_TELEPHONE_PU;
+    private const int FIRST_ADDRESS_READ_PARAMETERS_LIMIT_THRESHOLD_PU = ReadData.FIRST_ADDRESS_READ_PARAMETERS_LIMIT_THRESHOLD_PU;
+    private const int FIRST_ADDRESS_READ_TEXT_NAME_TELEPHONE_PU = ReadData.FIRST_ADDRESS_READ_TEXT_NAME_TELEPHONE_PU;
+
     #region Конструктор, деструктор
 
     /// <summary>
@@ -883,10 +988,10 @@ namespace PU
       Hwnd.m_StatusStrip = this.statusStrip1;
       toolStripStatusLabel5.ForeColor = Color.FromArgb(255, 0, 0);
 
-      // A new Thread is foreground by default. Unless Transmission returns or IsBackground is set
-      // elsewhere, this thread keeps the process alive after the form closes. The form itself is
-      // passed as the thread argument.
+      // A background thread: it does not keep the process alive, and Transmission returns once
+      // the form closes (m_bStop). The form itself is passed as the thread argument.
       ThDataTransmission = new Thread(new ParameterizedThreadStart(Transmission));
+      ThDataTransmission.IsBackground = true;
       ThDataTransmission.Start(this);
 
       if (Base.CSettingProgramm.IsVisibleLogGMPU() == false)
