@@ -419,7 +419,7 @@ namespace Base
           string[] kanal = DescriptionTypDevice.NameKanalDeviceAutamaticCall;
           for (int i = 0; i < 3; i++)
           {
-            grid.Rows[OFFSET_FOR_SETTING_CHANNEL_CONTROL_TELEPHONE + i].Cells[nColumn].Value = kanal[Math.Min((data[1] >> (2 * i)) & 0x03, kanal.Length - 1)];
+            grid.Rows[OFFSET_FOR_SETTING_CHANNEL_CONTROL_TELEPHONE + i].Cells[nColumn].Value = kanal[(((data[1] >> (2 * i)) & 0x03) + kanal.Length - 1) % kanal.Length];
           }
 
           SetGroup(grid, nColumn, 4, data[4]);
@@ -895,7 +895,8 @@ namespace Base
     }
 
     /// <summary>
-    /// Каналы телефона (3 строки от nOffsetRow): по 2 бита номера канала, канал 3 первый
+    /// Каналы телефона (3 строки от nOffsetRow): по 2 бита кода канала, канал 3 первый;
+    /// код 0 - последнее название ("Нет"), далее названия по порядку
     /// </summary>
     public string GetKanal(TypeDeviceGM device, DataGridView grid, int nOffsetRow, int nColumn)
     {
@@ -909,7 +910,7 @@ namespace Base
           n = DescriptionTypDevice.NameKanalDeviceAutamaticCall.Length - 1;
         }
 
-        bits += Convert.ToString(n, 2).PadLeft(2, '0');
+        bits += Convert.ToString((n + 1) % DescriptionTypDevice.NameKanalDeviceAutamaticCall.Length, 2).PadLeft(2, '0');
       }
 
       return bits;

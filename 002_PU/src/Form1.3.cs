@@ -864,6 +864,23 @@ namespace PU
             }
         }
 
+        private void dataGridView_RowsAdded(object sender, DataGridViewRowsAddedEventArgs e)
+        {
+            // Check boxes of the relay, key and phone grids are toggled once, by their click and
+            // key handlers, and not by the grid itself.
+            DataGridView grid = (DataGridView)sender;
+            for (int i = e.RowIndex; i < e.RowIndex + e.RowCount; i++)
+            {
+                foreach (DataGridViewCell cell in grid.Rows[i].Cells)
+                {
+                    if (cell is DataGridViewCheckBoxCell)
+                    {
+                        cell.ReadOnly = true;
+                    }
+                }
+            }
+        }
+
         private void dataGridView5_CellMouseClick(object sender, DataGridViewCellMouseEventArgs e)
         {
             m_RowIndex = e.RowIndex;
@@ -875,7 +892,6 @@ namespace PU
 
             try
             {
-                dataGridView5.EndEdit();
                 if (e.RowIndex < 7)
                 {
                     // The function row clicked becomes the column's one function.
@@ -883,9 +899,14 @@ namespace PU
                     dataGridView5.Rows[0].Cells[e.ColumnIndex].Value = Data.GetTypeRelayTextReduction(e.ColumnIndex);
                     Data.UpdateStateRelay(dataGridView5, TypeDeviceGM.PU, TypeMAGLine.Serial, 0);
                 }
-                else if (e.RowIndex >= State.usOffsetForShReleayPU && !AccessCheckForRelay())
+                else if (e.RowIndex == 7 || e.RowIndex >= State.usOffsetForShReleayPU)
                 {
-                    dataGridView5.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = false;
+                    DataGridViewCell cell = dataGridView5.Rows[e.RowIndex].Cells[e.ColumnIndex];
+                    cell.Value = !(cell.Value is bool && (bool)cell.Value);
+                    if (e.RowIndex >= State.usOffsetForShReleayPU && !AccessCheckForRelay())
+                    {
+                        cell.Value = false;
+                    }
                 }
             }
             catch (Exception ex)
@@ -905,7 +926,7 @@ namespace PU
 
             try
             {
-                dataGridView6.EndEdit();
+                DataGridViewCell cell = dataGridView6.Rows[e.RowIndex].Cells[e.ColumnIndex];
                 if (e.RowIndex < State.usOffsetForShKeyPU - 1)
                 {
                     // The type row clicked becomes the column's one type.
@@ -913,14 +934,18 @@ namespace PU
                     dataGridView6.Rows[0].Cells[e.ColumnIndex].Value = Data.GetTypeKeyTextReduction(e.ColumnIndex);
                     Data.UpdateStateKey(dataGridView6, TypeDeviceGM.PU, TypeMAGLine.Serial, 0);
                 }
-                else if (e.RowIndex >= State.usOffsetForShKeyPU)
+                else
                 {
-                    bool bOld = false;
-                    Data.UpdateSettingKey(dataGridView6.Columns[e.ColumnIndex].HeaderCell.Value.ToString(), (bool)dataGridView6.Rows[e.RowIndex].Cells[e.ColumnIndex].Value, e.RowIndex, 0, ref bOld);
-                    if (!AccessCheckForKey())
+                    cell.Value = !(cell.Value is bool && (bool)cell.Value);
+                    if (e.RowIndex >= State.usOffsetForShKeyPU)
                     {
-                        // AccessCheckForKey keeps the block's own zone checked.
-                        dataGridView6.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = true;
+                        bool bOld = false;
+                        Data.UpdateSettingKey(dataGridView6.Columns[e.ColumnIndex].HeaderCell.Value.ToString(), (bool)cell.Value, e.RowIndex, 0, ref bOld);
+                        if (!AccessCheckForKey())
+                        {
+                            // AccessCheckForKey keeps the block's own zone checked.
+                            cell.Value = true;
+                        }
                     }
                 }
             }

@@ -160,6 +160,7 @@ namespace PU
       this.treeView1.AfterSelect += new TreeViewEventHandler(this.treeView1_AfterSelect);
       this.splitContainer1.Dock = DockStyle.Fill;
       this.splitContainer1.FixedPanel = FixedPanel.Panel1;
+      this.splitContainer1.Size = new Size(900, 500);
       this.splitContainer1.SplitterDistance = 200;
       this.splitContainer1.Panel1.Controls.Add(this.treeView1);
       this.splitContainer1.SplitterMoved += new SplitterEventHandler(this.splitContainer1_SplitterMoved);
@@ -177,6 +178,9 @@ namespace PU
       this.dataGridView4.CellMouseClick += new DataGridViewCellMouseEventHandler(this.dataGridView4_CellMouseClick);
       this.dataGridView4.CellMouseDown += new DataGridViewCellMouseEventHandler(this.dataGridView4_CellMouseDown);
       this.dataGridView4.CellStateChanged += new DataGridViewCellStateChangedEventHandler(this.dataGridView4_CellStateChanged);
+      this.dataGridView5.RowsAdded += new DataGridViewRowsAddedEventHandler(this.dataGridView_RowsAdded);
+      this.dataGridView6.RowsAdded += new DataGridViewRowsAddedEventHandler(this.dataGridView_RowsAdded);
+      this.dataGridView8.RowsAdded += new DataGridViewRowsAddedEventHandler(this.dataGridView_RowsAdded);
       this.dataGridView5.CellMouseClick += new DataGridViewCellMouseEventHandler(this.dataGridView5_CellMouseClick);
       this.dataGridView6.CellMouseClick += new DataGridViewCellMouseEventHandler(this.dataGridView6_CellMouseClick);
       this.dataGridView8.CellMouseClick += new DataGridViewCellMouseEventHandler(this.dataGridView8_CellMouseClick);
