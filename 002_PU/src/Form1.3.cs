@@ -466,7 +466,7 @@ namespace PU
             // Indices of -1 mean a header was clicked last, and nothing is cleared.
             ListDataGrid[3].Rows[m_RowIndex].Cells[m_ColumnIndex].Value = null;
             // Repaints the cell so the cleared value shows at once.
-            ListDataGrid[3].UpdateCellValue(m_RowIndex, m_ColumnIndex);
+            ListDataGrid[3].UpdateCellValue(m_ColumnIndex, m_RowIndex);
         }
 
         private void dataGridView4_CellMouseClick(object sender, DataGridViewCellMouseEventArgs e)
