@@ -1,5 +1,5 @@
-using System;
 using System.Diagnostics;
+using System.Linq;
 
 namespace BaseWinForm
 {
@@ -13,45 +13,7 @@ namespace BaseWinForm
     /// </summary>
     public bool FindDescription(string strName, string strText)
     {
-      if (string.IsNullOrEmpty(strName) && string.IsNullOrEmpty(strText))
-      {
-        return false;
-      }
-
-      Process[] list;
-      try
-      {
-        list = Process.GetProcesses();
-      }
-      catch (Exception)
-      {
-        return false;
-      }
-
-      bool bFound = false;
-      foreach (Process process in list)
-      {
-        try
-        {
-          if (!bFound)
-          {
-            string strTitle = process.MainWindowTitle;
-            if (!string.IsNullOrEmpty(strTitle) && (strTitle == strName || strTitle == strText))
-            {
-              bFound = true;
-            }
-          }
-        }
-        catch (Exception)
-        {
-          // процесс завершился или закрыт для чтения: пропускаем
-        }
-        finally
-        {
-          process.Dispose();
-        }
-      }
-      return bFound;
+      return Process.GetProcesses().Any(p => p.MainWindowTitle.Length > 0 && (p.MainWindowTitle == strName || p.MainWindowTitle == strText));
     }
   }
 }

@@ -1,16 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Globalization;
 using System.IO;
-using System.Text;
 using System.Windows.Forms;
 using Base;
 
 namespace BaseWinForm
 {
   /// <summary>
-  /// Чтение и запись ini-файла настроек: строки [Раздел] и Ключ=Значение, UTF-8
+  /// Чтение и запись ini-файла настроек: строки [Раздел] и Ключ=Значение
   /// </summary>
   public class CReadAndSaveConfig
   {
@@ -18,67 +16,26 @@ namespace BaseWinForm
     private const string SECTION_PROGRAMM = "Programm";
 
     /// <summary>
-    /// Один замок на все файлы: запись идет целиком (прочитать - изменить - записать)
-    /// </summary>
-    private static readonly object m_Locker = new object();
-
-    /// <summary>
     /// Файл, с которым работают остальные методы
     /// </summary>
     private string m_strPath = string.Empty;
 
-    /// <summary>
-    /// Задает ini-файл
-    /// </summary>
     public void PathIniFile(string path)
     {
-      m_strPath = NormalizePath(path);
+      m_strPath = path;
     }
 
     /// <summary>
-    /// Размер и положение окна из раздела [Form]: Width, Height, Left, Top
+    /// Размер окна из раздела [Form]: Width, Height
     /// </summary>
     public void ReadSizeDialog(Form form)
     {
-      if (form == null || form.IsDisposed)
+      int nWidth = ReadInt(SECTION_FORM, "Width");
+      int nHeight = ReadInt(SECTION_FORM, "Height");
+      if (nWidth > 0 && nHeight > 0)
       {
-        return;
+        form.Size = new Size(nWidth, nHeight);
       }
-
-      int nWidth, nHeight, nLeft, nTop;
-      bool bSize = ReadInt(SECTION_FORM, "Width", out nWidth) & ReadInt(SECTION_FORM, "Height", out nHeight);
-      bool bLeft = ReadInt(SECTION_FORM, "Left", out nLeft);
-      bool bTop = ReadInt(SECTION_FORM, "Top", out nTop);
-
-      Action act = delegate
-      {
-        if (form.IsDisposed)
-        {
-          return;
-        }
-
-        if (bSize && nWidth > 0 && nHeight > 0)
-        {
-          form.Size = new Size(nWidth, nHeight);
-        }
-
-        if (bLeft || bTop)
-        {
-          Point pt = new Point(bLeft ? nLeft : form.Left, bTop ? nTop : form.Top);
-          if (IsOnScreen(new Rectangle(pt, form.Size)))
-          {
-            form.StartPosition = FormStartPosition.Manual;
-            form.Location = pt;
-          }
-        }
-      };
-
-      if (form.InvokeRequired)
-      {
-        form.Invoke(act);
-        return;
-      }
-      act();
     }
 
     /// <summary>
@@ -86,44 +43,11 @@ namespace BaseWinForm
     /// </summary>
     public void ReadSizeSpliter(ref SplitContainer split)
     {
-      SplitContainer container = split;
-      if (container == null || container.IsDisposed)
+      int nDistance = ReadInt(SECTION_FORM, "Spliter");
+      if (nDistance > 0)
       {
-        return;
+        split.SplitterDistance = nDistance;
       }
-
-      int nDistance;
-      if (!ReadInt(SECTION_FORM, "Spliter", out nDistance) || nDistance <= 0)
-      {
-        return;
-      }
-
-      Action act = delegate
-      {
-        if (container.IsDisposed)
-        {
-          return;
-        }
-
-        try
-        {
-          container.SplitterDistance = nDistance;
-        }
-        catch (ArgumentOutOfRangeException)
-        {
-          // значение не помещается в текущий размер окна: остается положение по умолчанию
-        }
-        catch (InvalidOperationException)
-        {
-        }
-      };
-
-      if (container.InvokeRequired)
-      {
-        container.Invoke(act);
-        return;
-      }
-      act();
     }
 
     /// <summary>
@@ -131,62 +55,39 @@ namespace BaseWinForm
     /// </summary>
     public void ReadTypeProgram()
     {
-      TypeProgramm type = TypeProgramm.Standart;
-      string strType = ReadValue(SECTION_PROGRAMM, "TypeProgramm");
-      if (strType != null)
+      TypeProgramm type;
+      if (!Enum.TryParse(ReadValue(SECTION_PROGRAMM, "TypeProgramm"), out type))
       {
-        foreach (string strName in Enum.GetNames(typeof(TypeProgramm)))
-        {
-          if (string.Equals(strName, strType, StringComparison.OrdinalIgnoreCase))
-          {
-            type = (TypeProgramm)Enum.Parse(typeof(TypeProgramm), strName);
-            break;
-          }
-        }
+        type = TypeProgramm.Standart;
       }
 
       CSettingProgramm.m_TypeProgramm = type;
-      CSettingProgramm.m_bUpdateSoft = ReadBool(SECTION_PROGRAMM, "UpdateSoft");
-      CSettingProgramm.m_bSaveKonfig = ReadBool(SECTION_PROGRAMM, "SaveKonfig");
-      CSettingProgramm.m_bSaveRecive = ReadBool(SECTION_PROGRAMM, "SaveRecive");
-      CSettingProgramm.bShowAllPort = ReadBool(SECTION_PROGRAMM, "ShowAllPort");
+      CSettingProgramm.m_bUpdateSoft = ReadInt(SECTION_PROGRAMM, "UpdateSoft") != 0;
+      CSettingProgramm.m_bSaveKonfig = ReadInt(SECTION_PROGRAMM, "SaveKonfig") != 0;
+      CSettingProgramm.m_bSaveRecive = ReadInt(SECTION_PROGRAMM, "SaveRecive") != 0;
+      CSettingProgramm.bShowAllPort = ReadInt(SECTION_PROGRAMM, "ShowAllPort") != 0;
     }
 
-    /// <summary>
-    /// [Programm] Version
-    /// </summary>
     public void SaveIniFileVersion(string strVersion)
     {
       WriteValue(SECTION_PROGRAMM, "Version", strVersion);
     }
 
-    /// <summary>
-    /// [Programm] NameProgramm
-    /// </summary>
     public void SaveIniFileNameProgramm(string strName)
     {
       WriteValue(SECTION_PROGRAMM, "NameProgramm", strName);
     }
 
-    /// <summary>
-    /// [Programm] TypeDevice
-    /// </summary>
     public void SaveIniFileTypeProgramm(string strType)
     {
       WriteValue(SECTION_PROGRAMM, "TypeDevice", strType);
     }
 
-    /// <summary>
-    /// [Programm] ProductName
-    /// </summary>
     public void SaveIniFileProductName(string strName)
     {
       WriteValue(SECTION_PROGRAMM, "ProductName", strName);
     }
 
-    /// <summary>
-    /// [Programm] UpdateSoft = 0/1, и признак обновления в CSettingProgramm
-    /// </summary>
     public void SaveUpdateSoft(bool bUpdate)
     {
       WriteValue(SECTION_PROGRAMM, "UpdateSoft", bUpdate ? "1" : "0");
@@ -195,56 +96,10 @@ namespace BaseWinForm
 
     #region Чтение и запись файла
 
-    /// <summary>
-    /// Путь с '\' (так его собирает программа) приводится к разделителю системы
-    /// </summary>
-    private static string NormalizePath(string path)
+    private int ReadInt(string strSection, string strKey)
     {
-      if (string.IsNullOrEmpty(path))
-      {
-        return string.Empty;
-      }
-
-      if (Path.DirectorySeparatorChar != '\\')
-      {
-        path = path.Replace('\\', Path.DirectorySeparatorChar);
-      }
-      return path;
-    }
-
-    private static bool IsOnScreen(Rectangle rect)
-    {
-      foreach (Screen screen in Screen.AllScreens)
-      {
-        if (screen.WorkingArea.IntersectsWith(rect))
-        {
-          return true;
-        }
-      }
-      return false;
-    }
-
-    private bool ReadInt(string strSection, string strKey, out int nValue)
-    {
-      nValue = 0;
-      string str = ReadValue(strSection, strKey);
-      return str != null && int.TryParse(str, NumberStyles.Integer, CultureInfo.InvariantCulture, out nValue);
-    }
-
-    private bool ReadBool(string strSection, string strKey)
-    {
-      string str = ReadValue(strSection, strKey);
-      if (str == null)
-      {
-        return false;
-      }
-
-      int n;
-      if (int.TryParse(str, NumberStyles.Integer, CultureInfo.InvariantCulture, out n))
-      {
-        return n != 0;
-      }
-      return string.Equals(str, "true", StringComparison.OrdinalIgnoreCase);
+      int nValue;
+      return int.TryParse(ReadValue(strSection, strKey), out nValue) ? nValue : 0;
     }
 
     /// <summary>
@@ -252,178 +107,62 @@ namespace BaseWinForm
     /// </summary>
     private string ReadValue(string strSection, string strKey)
     {
-      lock (m_Locker)
-      {
-        List<string> lines = ReadLines();
-        int nStart, nEnd;
-        if (!FindSection(lines, strSection, out nStart, out nEnd))
-        {
-          return null;
-        }
-
-        for (int i = nStart + 1; i < nEnd; i++)
-        {
-          string strValue;
-          if (IsKey(lines[i], strKey, out strValue))
-          {
-            return strValue;
-          }
-        }
-        return null;
-      }
+      List<string> lines = ReadLines();
+      int nLine = FindKey(lines, strSection, strKey);
+      return (nLine < 0) ? null : lines[nLine].Substring(lines[nLine].IndexOf('=') + 1).Trim();
     }
 
     /// <summary>
-    /// Записывает ключ, остальные ключи и разделы файла сохраняются
+    /// Записывает ключ; остальные ключи и разделы файла сохраняются
     /// </summary>
     private void WriteValue(string strSection, string strKey, string strValue)
     {
-      if (string.IsNullOrEmpty(m_strPath))
+      List<string> lines = ReadLines();
+      int nLine = FindKey(lines, strSection, strKey);
+      if (nLine >= 0)
       {
-        return;
+        lines[nLine] = strKey + "=" + strValue;
       }
-
-      // значение в одну строку
-      strValue = (strValue ?? string.Empty).Replace("\r", " ").Replace("\n", " ");
-      string strLine = strKey + "=" + strValue;
-
-      lock (m_Locker)
+      else
       {
-        List<string> lines = ReadLines();
-        int nStart, nEnd;
-        if (FindSection(lines, strSection, out nStart, out nEnd))
+        int nSection = lines.FindIndex(s => s.Trim() == "[" + strSection + "]");
+        if (nSection < 0)
         {
-          bool bFound = false;
-          for (int i = nStart + 1; i < nEnd; i++)
-          {
-            string strOld;
-            if (IsKey(lines[i], strKey, out strOld))
-            {
-              lines[i] = strLine;
-              bFound = true;
-              break;
-            }
-          }
-
-          if (!bFound)
-          {
-            // после последней непустой строки раздела
-            int nInsert = nEnd;
-            while (nInsert > nStart + 1 && lines[nInsert - 1].Trim().Length == 0)
-            {
-              nInsert--;
-            }
-            lines.Insert(nInsert, strLine);
-          }
-        }
-        else
-        {
-          if (lines.Count > 0 && lines[lines.Count - 1].Trim().Length != 0)
-          {
-            lines.Add(string.Empty);
-          }
           lines.Add("[" + strSection + "]");
-          lines.Add(strLine);
+          nSection = lines.Count - 1;
         }
 
-        try
-        {
-          File.WriteAllLines(m_strPath, lines, new UTF8Encoding(false));
-        }
-        catch (IOException ex)
-        {
-          CError.WriteErrorFile(ex, true);
-        }
-        catch (UnauthorizedAccessException ex)
-        {
-          CError.WriteErrorFile(ex, true);
-        }
+        lines.Insert(nSection + 1, strKey + "=" + strValue);
       }
+
+      File.WriteAllLines(m_strPath, lines);
     }
 
     private List<string> ReadLines()
     {
-      List<string> lines = new List<string>();
-      if (string.IsNullOrEmpty(m_strPath))
-      {
-        return lines;
-      }
-
-      try
-      {
-        if (File.Exists(m_strPath))
-        {
-          lines.AddRange(File.ReadAllLines(m_strPath, Encoding.UTF8));
-        }
-      }
-      catch (IOException)
-      {
-        // нет доступа к файлу: значения по умолчанию
-      }
-      catch (UnauthorizedAccessException)
-      {
-      }
-      return lines;
+      return File.Exists(m_strPath) ? new List<string>(File.ReadAllLines(m_strPath)) : new List<string>();
     }
 
     /// <summary>
-    /// Строка заголовка раздела (nStart) и конец раздела (nEnd: следующий раздел или конец файла)
+    /// Строка ключа в разделе или -1
     /// </summary>
-    private static bool FindSection(List<string> lines, string strSection, out int nStart, out int nEnd)
+    private static int FindKey(List<string> lines, string strSection, string strKey)
     {
-      nStart = -1;
-      nEnd = lines.Count;
+      bool bSection = false;
       for (int i = 0; i < lines.Count; i++)
       {
-        string strName;
-        if (!IsSection(lines[i], out strName))
+        string str = lines[i].Trim();
+        if (str.StartsWith("["))
         {
-          continue;
+          bSection = str == "[" + strSection + "]";
         }
-
-        if (nStart >= 0)
+        else if (bSection && str.IndexOf('=') > 0 && str.Substring(0, str.IndexOf('=')).Trim() == strKey)
         {
-          nEnd = i;
-          return true;
-        }
-
-        if (string.Equals(strName, strSection, StringComparison.OrdinalIgnoreCase))
-        {
-          nStart = i;
+          return i;
         }
       }
-      return nStart >= 0;
-    }
 
-    private static bool IsSection(string strLine, out string strName)
-    {
-      strName = null;
-      string str = strLine.Trim();
-      if (str.Length < 2 || str[0] != '[' || str[str.Length - 1] != ']')
-      {
-        return false;
-      }
-      strName = str.Substring(1, str.Length - 2).Trim();
-      return true;
-    }
-
-    private static bool IsKey(string strLine, string strKey, out string strValue)
-    {
-      strValue = null;
-      string str = strLine.Trim();
-      if (str.Length == 0 || str[0] == ';' || str[0] == '#')
-      {
-        return false;
-      }
-
-      int n = str.IndexOf('=');
-      if (n <= 0 || !string.Equals(str.Substring(0, n).Trim(), strKey, StringComparison.OrdinalIgnoreCase))
-      {
-        return false;
-      }
-
-      strValue = str.Substring(n + 1).Trim();
-      return true;
+      return -1;
     }
 
     #endregion

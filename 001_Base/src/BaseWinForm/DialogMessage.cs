@@ -39,27 +39,26 @@ namespace BaseWinForm
 
       this.label1.AutoSize = false;
       this.label1.Location = new Point(12, 12);
-      this.label1.Size = new Size(336, 20);
+      this.label1.Size = new Size(336, 34);
       this.label1.TextAlign = ContentAlignment.MiddleLeft;
       this.label1.Text = "Обмен данными с прибором...";
 
-      this.progressBar1.Location = new Point(12, 38);
+      this.progressBar1.Location = new Point(12, 50);
       this.progressBar1.Size = new Size(336, 20);
       this.progressBar1.Minimum = 0;
       this.progressBar1.Maximum = 100;
       this.progressBar1.Step = 1;
 
-      this.button1.Location = new Point(142, 68);
+      this.button1.Location = new Point(142, 80);
       this.button1.Size = new Size(76, 25);
       this.button1.Text = "Отмена";
       this.button1.UseVisualStyleBackColor = true;
       this.button1.Click += new EventHandler(this.button1_Click);
 
-      this.ClientSize = new Size(360, 105);
+      this.ClientSize = new Size(360, 117);
       this.Controls.Add(this.label1);
       this.Controls.Add(this.progressBar1);
       this.Controls.Add(this.button1);
-      this.CancelButton = this.button1;
       this.FormBorderStyle = FormBorderStyle.FixedDialog;
       this.MaximizeBox = false;
       this.MinimizeBox = false;

@@ -1,13 +1,12 @@
-using System;
-using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using Base;
 
 namespace BaseWinForm
 {
   /// <summary>
-  /// Действия с элементами окна; любой метод можно вызывать из потока обмена
+  /// Действия с элементами окна; методы можно вызывать из потока обмена
   /// </summary>
   public class Interface
   {
@@ -17,64 +16,30 @@ namespace BaseWinForm
     public int MAX_SHOW_RECORD = 256;
 
     /// <summary>
-    /// Узлы дерева, которые добавляются после чтения модуля автодозвона
-    /// </summary>
-    private static readonly string[] m_NameNodeAutoCall = { "Телефоны", "Параметры GSM" };
-
-    /// <summary>
-    /// Управление окном обмена: закрыть, завершить, выключить кнопку, спрятать полосу, сменить текст
+    /// Окно обмена: закрыть, завершить, выключить кнопку, спрятать полосу, сменить текст
     /// </summary>
     public void DialogForm(Form dlg, StatusDialog status, string text, Button button, ProgressBar bar, Label label)
     {
-      System.Windows.Forms.Control owner = FirstAlive(dlg, button, bar, label);
-      if (owner == null)
-      {
-        return;
-      }
-
-      RunOnUi(owner, delegate
+      OnControl(dlg, delegate
       {
         switch (status)
         {
           case StatusDialog.NO:
-            if (IsAlive(dlg))
-            {
-              dlg.Close();
-            }
+            dlg.Close();
             break;
-
           case StatusDialog.IsOK:
             // обмен закончен: окно закрывает пользователь кнопкой OK
-            if (IsAlive(bar))
-            {
-              bar.Value = bar.Maximum;
-            }
-            if (IsAlive(button))
-            {
-              button.Text = "OK";
-              button.Enabled = true;
-            }
+            button.Text = "OK";
+            button.Enabled = true;
             break;
-
           case StatusDialog.EnabledButton:
-            if (IsAlive(button))
-            {
-              button.Enabled = false;
-            }
+            button.Enabled = false;
             break;
-
           case StatusDialog.EnabledProgressBar:
-            if (IsAlive(bar))
-            {
-              bar.Visible = false;
-            }
+            bar.Visible = false;
             break;
-
           case StatusDialog.TextLabel:
-            if (IsAlive(label))
-            {
-              label.Text = text ?? string.Empty;
-            }
+            label.Text = text;
             break;
         }
       });
@@ -85,35 +50,8 @@ namespace BaseWinForm
     /// </summary>
     public void LightListComPort(Form form, ToolStripComboBox combo, LightComPort light)
     {
-      if (combo == null || combo.IsDisposed)
-      {
-        return;
-      }
-
-      RunOnUi(FirstAlive(combo.ComboBox, combo.Owner, form), delegate
-      {
-        if (combo.IsDisposed)
-        {
-          return;
-        }
-
-        bool bLight = false;
-        switch (light)
-        {
-          case LightComPort.Adapter:
-            foreach (object item in combo.Items)
-            {
-              if (item != null && CConfigPort.IsAdapter(item.ToString()))
-              {
-                bLight = true;
-                break;
-              }
-            }
-            break;
-        }
-
-        combo.BackColor = bLight ? Color.LightGreen : SystemColors.Window;
-      });
+      bool bLight = combo.Items.Cast<object>().Any(item => CConfigPort.IsAdapter(item.ToString()));
+      combo.BackColor = bLight ? Color.LightGreen : SystemColors.Window;
     }
 
     /// <summary>
@@ -121,29 +59,7 @@ namespace BaseWinForm
     /// </summary>
     public void ShowListComPort(Form form, ToolStripComboBox combo)
     {
-      if (combo == null || combo.IsDisposed)
-      {
-        return;
-      }
-
-      RunOnUi(FirstAlive(combo.ComboBox, combo.Owner, form), delegate
-      {
-        if (combo.IsDisposed)
-        {
-          return;
-        }
-
-        List<string> list = new List<string>();
-        foreach (object item in combo.Items)
-        {
-          if (item != null)
-          {
-            list.Add(item.ToString());
-          }
-        }
-
-        combo.ToolTipText = "Порты: " + string.Join(", ", list);
-      });
+      combo.ToolTipText = "Порты: " + string.Join(", ", combo.Items.Cast<object>());
     }
 
     /// <summary>
@@ -151,151 +67,51 @@ namespace BaseWinForm
     /// </summary>
     public void AddItemsModulAutoCall(TreeView tree, int nIndex)
     {
-      if (!IsAlive(tree))
+      OnControl(tree, delegate
       {
-        return;
-      }
-
-      RunOnUi(tree, delegate
-      {
-        if (tree.Nodes.Count != nIndex)
+        if (tree.Nodes.Count == nIndex)
         {
-          return;
-        }
-
-        tree.BeginUpdate();
-        try
-        {
-          foreach (string strName in m_NameNodeAutoCall)
-          {
-            tree.Nodes.Add(strName, strName);
-          }
-        }
-        finally
-        {
-          tree.EndUpdate();
+          tree.Nodes.Add("Телефоны");
+          tree.Nodes.Add("Параметры GSM");
         }
       });
     }
 
     /// <summary>
-    /// Включение/выключение кнопок окна на время обмена
+    /// Кнопки окна (Tag = window) и кнопки item..item3 выключаются на время обмена (bBusy)
     /// </summary>
-    /// <param name="strip">панель кнопок; кнопки окна отмечены Tag = window</param>
-    /// <param name="bBusy">TRUE - идет обмен, кнопки выключаются</param>
     public void SetActionControlButton(ToolStrip strip, TypWindows window, bool bBusy, ToolStripItem item, TypeActionForControl action, ToolStripItem item1, ToolStripItem item2, ToolStripItem item3)
     {
-      ToolStripItem[] items = { item, item1, item2, item3 };
-
-      System.Windows.Forms.Control owner = IsAlive(strip) ? strip : null;
-      if (owner == null)
+      OnControl(strip, delegate
       {
-        foreach (ToolStripItem one in items)
+        foreach (ToolStripItem one in strip.Items.Cast<ToolStripItem>().Where(i => window.Equals(i.Tag)).Concat(new[] { item, item1, item2, item3 }))
         {
-          if (one != null && !one.IsDisposed && IsAlive(one.Owner))
+          if (one != null && action == TypeActionForControl.Enable)
           {
-            owner = one.Owner;
-            break;
+            one.Enabled = !bBusy;
           }
         }
-      }
-
-      Action act = delegate
-      {
-        switch (action)
-        {
-          case TypeActionForControl.Enable:
-            if (IsAlive(strip))
-            {
-              foreach (ToolStripItem one in strip.Items)
-              {
-                if (IsTagOfWindow(one.Tag, window))
-                {
-                  one.Enabled = !bBusy;
-                }
-              }
-            }
-
-            foreach (ToolStripItem one in items)
-            {
-              if (one != null && !one.IsDisposed)
-              {
-                one.Enabled = !bBusy;
-              }
-            }
-            break;
-        }
-      };
-
-      if (owner == null)
-      {
-        // элементы еще не размещены ни на одной панели
-        act();
-        return;
-      }
-
-      RunOnUi(owner, act);
+      });
     }
 
     /// <summary>
-    /// Кнопка относится к окну: Tag - это окно (или его имя)
+    /// Выполняет действие в потоке элемента
     /// </summary>
-    private static bool IsTagOfWindow(object tag, TypWindows window)
+    private static void OnControl(System.Windows.Forms.Control control, MethodInvoker action)
     {
-      if (tag is TypWindows)
-      {
-        return (TypWindows)tag == window;
-      }
-
-      string str = tag as string;
-      return str != null && str == window.ToString();
-    }
-
-    private static bool IsAlive(System.Windows.Forms.Control c)
-    {
-      return c != null && !c.IsDisposed && !c.Disposing;
-    }
-
-    private static System.Windows.Forms.Control FirstAlive(params System.Windows.Forms.Control[] list)
-    {
-      foreach (System.Windows.Forms.Control c in list)
-      {
-        if (IsAlive(c))
-        {
-          return c;
-        }
-      }
-      return null;
-    }
-
-    /// <summary>
-    /// Выполняет действие в потоке окна элемента c
-    /// </summary>
-    private static void RunOnUi(System.Windows.Forms.Control c, Action act)
-    {
-      if (!IsAlive(c))
+      if (control == null || control.IsDisposed)
       {
         return;
       }
 
-      if (c.InvokeRequired)
+      if (control.InvokeRequired)
       {
-        try
-        {
-          c.Invoke(act);
-        }
-        catch (ObjectDisposedException)
-        {
-          // окно закрыли, пока поток ждал
-        }
-        catch (InvalidOperationException)
-        {
-          // у окна уже нет дескриптора
-        }
-        return;
+        control.Invoke(action);
       }
-
-      act();
+      else
+      {
+        action();
+      }
     }
   }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Forms;
 
 namespace TelefonEditControl
@@ -11,22 +10,6 @@ namespace TelefonEditControl
     public DataGridViewTelefonColumn()
       : base(new DataGridViewTelefonCell())
     {
-    }
-
-    public override DataGridViewCell CellTemplate
-    {
-      get
-      {
-        return base.CellTemplate;
-      }
-      set
-      {
-        if (value != null && !(value is DataGridViewTelefonCell))
-        {
-          throw new InvalidCastException("Шаблон ячейки должен быть DataGridViewTelefonCell");
-        }
-        base.CellTemplate = value;
-      }
     }
   }
 }
