@@ -1080,7 +1080,7 @@ namespace Base
     /// <summary>
     /// Выполняет действие с элементом в его потоке
     /// </summary>
-    private static void OnControl(Control control, MethodInvoker action)
+    internal static void OnControl(Control control, MethodInvoker action)
     {
       if (control == null || control.IsDisposed)
       {

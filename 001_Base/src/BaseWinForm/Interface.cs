@@ -20,7 +20,7 @@ namespace BaseWinForm
     /// </summary>
     public void DialogForm(Form dlg, StatusDialog status, string text, Button button, ProgressBar bar, Label label)
     {
-      OnControl(dlg, delegate
+      ReadData.OnControl(dlg, delegate
       {
         switch (status)
         {
@@ -67,7 +67,7 @@ namespace BaseWinForm
     /// </summary>
     public void AddItemsModulAutoCall(TreeView tree, int nIndex)
     {
-      OnControl(tree, delegate
+      ReadData.OnControl(tree, delegate
       {
         if (tree.Nodes.Count == nIndex)
         {
@@ -82,7 +82,7 @@ namespace BaseWinForm
     /// </summary>
     public void SetActionControlButton(ToolStrip strip, TypWindows window, bool bBusy, ToolStripItem item, TypeActionForControl action, ToolStripItem item1, ToolStripItem item2, ToolStripItem item3)
     {
-      OnControl(strip, delegate
+      ReadData.OnControl(strip, delegate
       {
         foreach (ToolStripItem one in strip.Items.Cast<ToolStripItem>().Where(i => window.Equals(i.Tag)).Concat(new[] { item, item1, item2, item3 }))
         {
@@ -92,26 +92,6 @@ namespace BaseWinForm
           }
         }
       });
-    }
-
-    /// <summary>
-    /// Выполняет действие в потоке элемента
-    /// </summary>
-    private static void OnControl(System.Windows.Forms.Control control, MethodInvoker action)
-    {
-      if (control == null || control.IsDisposed)
-      {
-        return;
-      }
-
-      if (control.InvokeRequired)
-      {
-        control.Invoke(action);
-      }
-      else
-      {
-        action();
-      }
     }
   }
 }

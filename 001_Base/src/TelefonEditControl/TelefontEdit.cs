@@ -6,7 +6,7 @@ namespace TelefonEditControl
   /// <summary>
   /// Ввод номера телефона: цифры, '+' и '-', не больше 16 знаков без учета '-' (столько принимает прибор)
   /// </summary>
-  public class TelefontEdit : TextBox, IDataGridViewEditingControl
+  public class TelefontEdit : BaseWinForm.EditingTextBox
   {
     private const int MAX_DIGIT = 16;
 
@@ -44,65 +44,5 @@ namespace TelefonEditControl
       e.Handled = !(char.IsControl(c) || c == '-' || ((char.IsDigit(c) || c == '+') && nDigit < MAX_DIGIT));
       base.OnKeyPress(e);
     }
-
-    protected override void OnTextChanged(EventArgs e)
-    {
-      base.OnTextChanged(e);
-      EditingControlValueChanged = true;
-      if (EditingControlDataGridView != null)
-      {
-        EditingControlDataGridView.NotifyCurrentCellDirty(true);
-      }
-    }
-
-    #region IDataGridViewEditingControl
-
-    public DataGridView EditingControlDataGridView { get; set; }
-
-    public int EditingControlRowIndex { get; set; }
-
-    public bool EditingControlValueChanged { get; set; }
-
-    public object EditingControlFormattedValue
-    {
-      get { return Text; }
-      set { Text = Convert.ToString(value); }
-    }
-
-    public Cursor EditingPanelCursor
-    {
-      get { return Cursor; }
-    }
-
-    public bool RepositionEditingControlOnValueChange
-    {
-      get { return false; }
-    }
-
-    public void ApplyCellStyleToEditingControl(DataGridViewCellStyle dataGridViewCellStyle)
-    {
-      Font = dataGridViewCellStyle.Font;
-    }
-
-    public bool EditingControlWantsInputKey(Keys keyData, bool dataGridViewWantsInputKey)
-    {
-      Keys key = keyData & Keys.KeyCode;
-      return key == Keys.Left || key == Keys.Right || key == Keys.Home || key == Keys.End || !dataGridViewWantsInputKey;
-    }
-
-    public object GetEditingControlFormattedValue(DataGridViewDataErrorContexts context)
-    {
-      return Text;
-    }
-
-    public void PrepareEditingControlForEdit(bool selectAll)
-    {
-      if (selectAll)
-      {
-        SelectAll();
-      }
-    }
-
-    #endregion
   }
 }
