@@ -182,7 +182,7 @@ namespace PU.Tests
 
         bench.Call("toolStripButton3_Click", null, EventArgs.Empty);
         Assert.False(button.Enabled);
-        bench.Get<DialogMessage>("LogDialog").m_bCansel = true;
+        bench.Get<DialogMessage>("LogDialog").button1.PerformClick();
         Assert.True(bench.WaitFor(() => !State.bTransledLog, 5000));
         Assert.InRange(State.lShowRecord, 0, 20);
         Assert.True(button.Enabled);
