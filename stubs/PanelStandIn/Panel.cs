@@ -32,7 +32,6 @@ namespace PanelStandIn
         readonly byte[] info = new byte[6]; // device type, loops, program revision, program number, device revision, hardware revision
         int resetCount;
         readonly List<byte[]> received = new List<byte[]>();
-        int badFrames;
         readonly string saveFile;
 
         // ---- device ----
@@ -87,27 +86,8 @@ namespace PanelStandIn
             }
         }
 
-        public int BadFrames { get { lock (stateLock) return badFrames; } }
-
         /// <summary>[3] of the last frame the stand-in built and sent (SendRaw does not change it).</summary>
         public byte LastSequence { get { lock (sendLock) return lastSequence; } }
-
-        public int NewestLogAddress
-        {
-            get { lock (stateLock) return newestLog; }
-            set { lock (stateLock) newestLog = value; }
-        }
-
-        public void SetLogRecord(int address, DateTime time, byte eventCode, byte zone)
-        {
-            if (address < 1 || address > LogSize) throw new ArgumentOutOfRangeException("address");
-            lock (stateLock)
-            {
-                logTime[address] = time;
-                logEvent[address] = eventCode;
-                logZone[address] = zone;
-            }
-        }
 
         /// <summary>Sends the bytes exactly as given (no check byte, no sequence).</summary>
         public void SendRaw(byte[] frame)
@@ -149,7 +129,7 @@ namespace PanelStandIn
 
         // ================= protocol helpers =================
 
-        public static byte Crc8(byte[] data, int count)
+        static byte Crc8(byte[] data, int count)
         {
             int crc = 0;
             for (int i = 0; i < count; i++)
@@ -160,13 +140,13 @@ namespace PanelStandIn
             return (byte)crc;
         }
 
-        public static uint PackTime(DateTime t)
+        static uint PackTime(DateTime t)
         {
             return (uint)(t.Second | t.Minute << 6 | t.Hour << 12 | t.Day << 17 | t.Month << 22 | (t.Year - 2000) << 26);
         }
 
         /// <summary>Unpacks a packed time; returns false when it is not a valid date.</summary>
-        public static bool TryUnpackTime(uint p, out DateTime t)
+        static bool TryUnpackTime(uint p, out DateTime t)
         {
             t = DateTime.MinValue;
             int sec = (int)(p & 63), min = (int)(p >> 6 & 63), hour = (int)(p >> 12 & 31),
@@ -298,10 +278,7 @@ namespace PanelStandIn
                 byte[] f = buf.GetRange(0, len).ToArray();
                 buf.RemoveRange(0, len);
                 if (Crc8(f, len - 1) != f[len - 1])
-                {
-                    lock (stateLock) badFrames++;
-                    continue;
-                }
+                    continue; // a wrong check byte: the frame gets no answer
                 lock (stateLock) received.Add((byte[])f.Clone());
                 try { Handle(f); }
                 catch (Exception e) { Console.Error.WriteLine("panel stand-in: " + e.Message); }

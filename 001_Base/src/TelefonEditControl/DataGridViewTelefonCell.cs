@@ -7,7 +7,7 @@ namespace TelefonEditControl
   /// <summary>
   /// Ячейка номера телефона; значение - Telefon
   /// </summary>
-  public class DataGridViewTelefonCell : DataGridViewTextBoxCell
+  public class DataGridViewTelefonCell : BaseWinForm.EditingTextBoxCell
   {
     public override Type ValueType
     {
@@ -17,11 +17,6 @@ namespace TelefonEditControl
     public override Type EditType
     {
       get { return typeof(TelefontEdit); }
-    }
-
-    public override object DefaultNewRowValue
-    {
-      get { return null; }
     }
 
     protected override object GetFormattedValue(object value, int rowIndex, ref DataGridViewCellStyle cellStyle, TypeConverter valueTypeConverter, TypeConverter formattedValueTypeConverter, DataGridViewDataErrorContexts context)
@@ -34,17 +29,6 @@ namespace TelefonEditControl
     {
       string text = Convert.ToString(formattedValue).Trim();
       return (text.Length == 0) ? null : new Telefon { Number = text };
-    }
-
-    public override void InitializeEditingControl(int rowIndex, object initialFormattedValue, DataGridViewCellStyle dataGridViewCellStyle)
-    {
-      // Mono's DataGridViewTextBoxCell puts a text box of its own in place of the editing control.
-      if (Type.GetType("Mono.Runtime") == null)
-      {
-        base.InitializeEditingControl(rowIndex, initialFormattedValue, dataGridViewCellStyle);
-      }
-
-      DataGridView.EditingControl.Text = Convert.ToString(initialFormattedValue);
     }
   }
 }
