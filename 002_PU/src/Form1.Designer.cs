@@ -194,6 +194,9 @@ namespace PU
       this.tabPage2.Controls.Add(this.splitContainer1);
 
       this.tabControl1.Dock = DockStyle.Fill;
+      this.tabControl1.Size = new Size(900, 529);
+      this.tabPage1.Size = new Size(892, 503);
+      this.tabPage2.Size = new Size(892, 503);
       this.tabControl1.TabPages.Add(this.tabPage1);
       this.tabControl1.TabPages.Add(this.tabPage2);
       this.tabControl1.MouseClick += new MouseEventHandler(this.tabControl1_MouseClick);

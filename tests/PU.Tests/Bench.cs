@@ -149,6 +149,8 @@ namespace PU.Tests
       Panel.Dispose();
       m_Socat.Kill();
       m_Socat.WaitForExit();
+      File.Delete(PortName);
+      File.Delete(PanelSide);
       Pump(100);
     }
   }

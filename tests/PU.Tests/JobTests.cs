@@ -254,11 +254,11 @@ namespace PU.Tests
     [Fact]
     public void J12_J13_HelpNeedsItsFilesAndWindowLayoutComesFromConfigIni()
     {
-      using (Bench bench = new Bench(Data, configIni: "[Form]\nWidth=700\nHeight=520\nSpliter=150\n"))
+      using (Bench bench = new Bench(Data, configIni: "[Form]\nWidth=700\nHeight=520\nSpliter=350\n"))
       {
         Assert.Equal(new System.Drawing.Size(700, 520), bench.Form.Size);
         SplitContainer split = bench.Get<SplitContainer>("splitContainer1");
-        Assert.Equal(150, split.SplitterDistance);
+        Assert.Equal(350, split.SplitterDistance);
         bench.Call("splitContainer1_SplitterMoved", split, new SplitterEventArgs(0, 0, 180, 0));
         Assert.Equal(180, bench.Get<int>("m_nSplitPixel"));
 
