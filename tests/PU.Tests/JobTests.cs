@@ -56,7 +56,7 @@ namespace PU.Tests
       {
         bench.Connect();
         Assert.True(bench.WaitFor(() => bench.Get<ToolStripStatusLabel>("toolStripStatusLabel1").Text.StartsWith("Время прибора: 02.01.2020 03:0")));
-        Assert.Contains(bench.Panel.Received, f => f[5] == 0x80 && f[1] == 0x02);
+        Assert.True(bench.WaitFor(() => bench.Panel.Received.Any(f => f[5] == 0x80 && f[1] == 0x02), 5000));
 
         // A frame with a wrong check byte gets no answer.
         byte sequence = (byte)(bench.Panel.LastSequence + 128);
@@ -145,7 +145,8 @@ namespace PU.Tests
         Assert.Equal("Офис", Encoding.GetEncoding(1251).GetString(bench.Panel.GetConfig(218)).TrimEnd('\0'));
         Assert.Equal(new[] { "0000001A2B3C", null, "0000000000AB", null, null }, Enumerable.Range(1, 5).Select(s => bench.Panel.GetKey(1, s)).ToArray());
         Assert.Null(tm.Rows[3].Cells[0].Value);
-        Assert.Equal(1, bench.Panel.ResetCount);
+        // the reset frame gets no answer: wait until the panel has taken it
+        Assert.True(bench.WaitFor(() => bench.Panel.ResetCount == 1, 5000));
 
         bench.Grid(5).Rows[8].Cells[0].Value = 0;
         bench.Read();
@@ -162,7 +163,7 @@ namespace PU.Tests
       {
         bench.Connect();
         bench.Run("toolStripButton9_Click", () => !State.bSetTimeDevice && !State.bCloseDlgTime);
-        Assert.InRange((bench.Panel.Clock - DateTime.Now).TotalSeconds, -5, 5);
+        Assert.True(bench.WaitFor(() => Math.Abs((bench.Panel.Clock - DateTime.Now).TotalSeconds) < 5, 5000));
         Assert.True(bench.Get<DialogMessage>("ReadConfig").IsDisposed);
       }
     }
