@@ -42,11 +42,17 @@ namespace PU
         if (serialPort1 != null && serialPort1.IsOpen)
         {
           Monitor.Enter(locker);
-          // Only the bytes already counted here are read. Bytes that arrive later raise another
-          // event. With the port closed the count stays 0 and nothing is added.
-          nCountReadByte = serialPort1.BytesToRead;
-          nCountNotConnecting = 0;
-          Monitor.Exit(locker);
+          try
+          {
+            // Only the bytes already counted here are read. Bytes that arrive later raise another
+            // event. With the port closed the count stays 0 and nothing is added.
+            nCountReadByte = serialPort1.BytesToRead;
+            nCountNotConnecting = 0;
+          }
+          finally
+          {
+            Monitor.Exit(locker);
+          }
         }
         
         byte[] readBuffer = new byte[nCountReadByte];
@@ -516,11 +522,11 @@ namespace PU
                                 //Создаем пакет для записи ключей
                                 Byte[] ArrayKey_TM = new Byte[16];
 
-                                // nNumberSh is at least 1 while saving, so the pass ends as soon
-                                // as nNumberImemTM is past 7. Setting bResstDevice and then
+                                // The pass ends once slot 8 of group 1 has been handled and the
+                                // slot has wrapped to group 2. Setting bResstDevice and then
                                 // continuing makes the reset block below send its frame when this
                                 // frame is parsed again.
-                                if (State.nNumberSh > 0 && State.nNumberImemTM > 7)
+                                if (State.nNumberSh > 1)
                                 {
                                   State.bResstDevice = true;
 
@@ -654,11 +660,7 @@ namespace PU
 
                                       if (CSettingProgramm.GetTypeProgram() == TypeProgramm.Debug)
                                       {
-                                        String strr = null;
-                                        for (int i = 9; i < ArrayKey_TM.Length; i++)
-                                        {
-                                          strr += Convert.ToString(ArrayKey_TM[i], 16);
-                                        }
+                                        String strr = read;
 
                                         CError.WriteProtocolFile(" Удаление ключа ТМ " + strr + " ШС"
                                                                         + State.nNumberSh.ToString() + " ТМ"
@@ -979,7 +981,7 @@ namespace PU
 
                                   // An empty cell in row 8 or row 9 is sent as 0, and 0 is also
                                   // written back into the grid.
-                                  if (!String.IsNullOrEmpty(ListDataGrid[FourColumnDataGridView].Rows[8].Cells[State.nNumberSh - FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU].Value.ToString()))
+                                  if (!String.IsNullOrEmpty(ListDataGrid[FourColumnDataGridView].Rows[8].Cells[State.nNumberSh - FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU].Value?.ToString()))
                                   {
                                     Option_Array[8] = (Byte)Convert.ToInt32(ListDataGrid[FourColumnDataGridView].Rows[8].Cells[State.nNumberSh - 78].Value.ToString(), 10);
                                   }
@@ -990,7 +992,7 @@ namespace PU
                                     ListDataGrid[FourColumnDataGridView].Rows[8].Cells[State.nNumberSh - FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU].Value = 0;
                                   }
 
-                                  if (!String.IsNullOrEmpty(ListDataGrid[FourColumnDataGridView].Rows[9].Cells[State.nNumberSh - FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU].Value.ToString()))
+                                  if (!String.IsNullOrEmpty(ListDataGrid[FourColumnDataGridView].Rows[9].Cells[State.nNumberSh - FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU].Value?.ToString()))
                                   {
                                     Option_Array[9] = (Byte)Convert.ToInt32(ListDataGrid[FourColumnDataGridView].Rows[9].Cells[State.nNumberSh - FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU].Value.ToString(), 10);
                                   }
@@ -1349,7 +1351,7 @@ namespace PU
                       {
                         // When the third byte is PORTOCOL, only the first two bytes are dropped,
                         // so that byte becomes the new head. Otherwise three bytes are dropped.
-                        // Either way, parsing stops for this event.
+                        // Either way, parsing goes on with the bytes that follow.
                         if (ReadInfo[2] == PORTOCOL)
                         {
                           ReadInfo.RemoveRange(0, 2);
@@ -1363,7 +1365,6 @@ namespace PU
                         }
                       }
 
-                      m_bExit = false;
                       continue;
                     }//else (0 != ReadInfo[2])
                   }//if (ReadInfo.Count > 2)

@@ -504,6 +504,7 @@ namespace PU
 
             p.StartInfo.Arguments = State.strPath_Direct + @"Help\GMPUV2.chm";
             p.Start();
+            p.Dispose();
         }
 
         private void помощьToolStripMenuItem_Click(object sender, EventArgs e)
@@ -696,6 +697,7 @@ namespace PU
             Info.label12.Text=aaa.nNumberRevisionHardware.ToString();
 
             Info.ShowDialog();
+            Info.Dispose();
         }
 
         private void toolStripButton1_Click(object sender, EventArgs e)

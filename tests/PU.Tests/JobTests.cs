@@ -134,6 +134,7 @@ namespace PU.Tests
         tm.Rows[2].Cells[0].Value = new Passport { Number = "0000000000AB" };
         tm.Rows[3].Cells[0].Value = new Passport { Number = "0000001A2B3C" };
         tm.Rows[4].Cells[0].Value = new Passport { Number = "XYZ" };
+        tm.Rows[7].Cells[0].Value = new Passport { Number = "0000000000CD" };
         bench.Click(tm, "dataGridView4_CellMouseDown", 1, 0);
         bench.Call("удалитьКлючToolStripMenuItem_Click", null, EventArgs.Empty);
 
@@ -143,7 +144,7 @@ namespace PU.Tests
         Assert.Equal("8800555350000000", Encoding.ASCII.GetString(bench.Panel.GetConfig(201)).Replace('\0', '0'));
         Assert.Equal("8-800-555-35", ((Telefon)bench.Grid(8).Rows[0].Cells[1].Value).Number);
         Assert.Equal("Офис", Encoding.GetEncoding(1251).GetString(bench.Panel.GetConfig(218)).TrimEnd('\0'));
-        Assert.Equal(new[] { "0000001A2B3C", null, "0000000000AB", null, null }, Enumerable.Range(1, 5).Select(s => bench.Panel.GetKey(1, s)).ToArray());
+        Assert.Equal(new[] { "0000001A2B3C", null, "0000000000AB", null, null, null, null, "0000000000CD" }, Enumerable.Range(1, 8).Select(s => bench.Panel.GetKey(1, s)).ToArray());
         Assert.Null(tm.Rows[3].Cells[0].Value);
         // the reset frame gets no answer: wait until the panel has taken it
         Assert.True(bench.WaitFor(() => bench.Panel.ResetCount == 1, 5000));
