@@ -12,12 +12,12 @@ SAVE="$(realpath -m "${2:-$ROOT/stubs/panel-saved.txt}")"
 PC_DEV=/dev/ttyUSB_PANEL
 PANEL_DEV=/tmp/panel_pty
 LIB="$ROOT/stubs/libptyioctl.so"
-PU="$ROOT/002_PU/bin/Debug/net48/PU.exe"
+PU="$ROOT/PU/bin/Debug/net48/PU.exe"
 STANDIN="$ROOT/stubs/PanelStandIn/bin/Debug/net48/PanelStandIn.exe"
 cd "$ROOT"
 
 [ -f "$LIB" ] || gcc -shared -fPIC -O2 -o "$LIB" stubs/ptyioctl.c -ldl
-[ -f "$PU" ] || dotnet build 002_PU/PU.csproj
+[ -f "$PU" ] || dotnet build PU/PU.csproj
 [ -f "$STANDIN" ] || dotnet build stubs/PanelStandIn/PanelStandIn.csproj
 
 SOCAT_PID=

@@ -1,6 +1,6 @@
 // Stand-in for the panel device (for development and tests of the configurator).
 // It is NOT the real panel: it only speaks the panel's protocol as the configurator's code
-// (002_PU/src/Form1.2.cs, 001_Base/src/ReadData.cs) shows it,
+// (PU/src/Form1.Receive.cs, Base/src/ReadData.cs) shows it,
 // over a pseudo-terminal and keeps its state in a plain text data file.
 using System;
 using System.Collections.Generic;
