@@ -29,7 +29,7 @@ namespace PU.Tests
     }
 
     [Fact]
-    public void J1_StartBuildsTheGridsAndTypeProgramm()
+    public void StartBuildsTheGridsAndTypeProgramm()
     {
       using (Bench bench = new Bench(Data))
       {
@@ -50,7 +50,7 @@ namespace PU.Tests
     }
 
     [Fact]
-    public void J2_J11_LinkAcknowledgesFramesShowsClockAndInformation()
+    public void LinkAcknowledgesFramesShowsClockAndInformation()
     {
       using (Bench bench = new Bench(Data))
       {
@@ -88,7 +88,7 @@ namespace PU.Tests
     }
 
     [Fact]
-    public void J3_J7_ReadFillsTheGridsAndLinesRebuildRelaysAndKeys()
+    public void ReadFillsTheGridsAndLinesRebuildRelaysAndKeys()
     {
       using (Bench bench = new Bench(Data))
       {
@@ -109,7 +109,7 @@ namespace PU.Tests
         Assert.Equal("Склад", bench.Grid(9).Rows[2].Cells[0].Value);
         Assert.Equal(8, bench.Get<TreeView>("treeView1").Nodes.Count);
 
-        // J7: a line changed by the user to a relay block gives its relay and key columns.
+        // A line changed by the user to a relay block gives its relay and key columns.
         bench.Grid(2).Rows[10].Cells[0].Value = "БРО";
         Assert.Equal(new object[] { "Блок 9\nРеле 1", "Блок 10\nРеле 2", "Блок 10\nРеле 4" }, new[] { 0, 1, 3 }.Select(c => relays.Columns[c].HeaderCell.Value).ToArray());
         Assert.True(relays.Columns[3].Visible && !relays.Columns[4].Visible && keys.Columns[7].Visible && !keys.Columns[8].Visible);
@@ -120,7 +120,7 @@ namespace PU.Tests
     }
 
     [Fact]
-    public void J4_WriteSendsTheEditedGridsAndReadBackShowsThem()
+    public void WriteSendsTheEditedGridsAndReadBackShowsThem()
     {
       using (Bench bench = new Bench(Data))
       {
@@ -158,7 +158,7 @@ namespace PU.Tests
     }
 
     [Fact]
-    public void J5_TimeButtonSetsThePanelsClock()
+    public void TimeButtonSetsThePanelsClock()
     {
       using (Bench bench = new Bench(Data))
       {
@@ -170,7 +170,7 @@ namespace PU.Tests
     }
 
     [Fact]
-    public void J6_LogIsReadNewestFirstAndCancelStopsIt()
+    public void LogIsReadNewestFirstAndCancelStopsIt()
     {
       using (Bench bench = new Bench(Data, "Log"))
       {
@@ -192,7 +192,7 @@ namespace PU.Tests
     }
 
     [Fact]
-    public void J8_FunctionRowBecomesTheTypeAndAKeyKeepsAZone()
+    public void FunctionRowBecomesTheTypeAndAKeyKeepsAZone()
     {
       using (Bench bench = new Bench(Data))
       {
@@ -212,7 +212,7 @@ namespace PU.Tests
     }
 
     [Fact]
-    public void J9_KeyTypedAndDeleted()
+    public void KeyTypedAndDeleted()
     {
       using (Bench bench = new Bench(Data))
       {
@@ -230,7 +230,7 @@ namespace PU.Tests
     }
 
     [Fact]
-    public void J10_PhoneGroupRowChecksItsZonesAndPhoneIsEdited()
+    public void PhoneGroupRowChecksItsZonesAndPhoneIsEdited()
     {
       using (Bench bench = new Bench(Data))
       {
@@ -254,7 +254,7 @@ namespace PU.Tests
     }
 
     [Fact]
-    public void J12_J13_HelpNeedsItsFilesAndWindowLayoutComesFromConfigIni()
+    public void HelpNeedsItsFilesAndWindowLayoutComesFromConfigIni()
     {
       using (Bench bench = new Bench(Data, configIni: "[Form]\nWidth=700\nHeight=520\nSpliter=350\n"))
       {
