@@ -105,7 +105,7 @@ namespace PU
                       {
                         if (ReadInfo[4] >= 0)
                         {
-                          nLen = (int)ReadInfo[4];
+                          nLen = ReadInfo[4];
                           // The frame must be complete before it is handled. For example, a length
                           // byte of 3 needs 9 bytes in ReadInfo.
                           if (nLen + 6 <= ReadInfo.Count)
@@ -166,25 +166,25 @@ namespace PU
                                   // restarts, so this happens on every fifth accepted frame.
                                   if (m_lCounter > 3)
                                   {
-                                    ArrayNo[0] = (Byte)PORTOCOL;
-                                    ArrayNo[1] = (Byte)PAKET_TO_POWER_MODULE;
-                                    ArrayNo[2] = (Byte)ANSVER_FOR_POWER_MODULE;
-                                    ArrayNo[3] = (Byte)Data.IncCounter(Port.ArrayOk[3]);
+                                    ArrayNo[0] = PORTOCOL;
+                                    ArrayNo[1] = PAKET_TO_POWER_MODULE;
+                                    ArrayNo[2] = ANSVER_FOR_POWER_MODULE;
+                                    ArrayNo[3] = Data.IncCounter(Port.ArrayOk[3]);
                                     // The payload length comes from LENGH_ONE_WINPU. For this
                                     // 9-byte frame it has to be 3 under the n + 6 rule.
-                                    ArrayNo[4] = (Byte)LENGH_ONE_WINPU;
-                                    ArrayNo[5] = (Byte)COMMAND_GET_NEW_LOG;
+                                    ArrayNo[4] = LENGH_ONE_WINPU;
+                                    ArrayNo[5] = COMMAND_GET_NEW_LOG;
 
                                     ItemsLog lowHight = new ItemsLog();
                                     lowHight = Data.IncItemLog((int)State.lAdrressRecord);
 
                                     ArrayNo[6] = (Byte)lowHight.low;
                                     ArrayNo[7] = (Byte)lowHight.higt;
-                                    ArrayNo[8] = (Byte)CHECK_SYMBOLS;
+                                    ArrayNo[8] = CHECK_SYMBOLS;
                                     // The last byte holds CHECK_SYMBOLS when the array is passed
                                     // to GetCrc, and then takes the result. The same order is kept
                                     // in the other request frames built here.
-                                    ArrayNo[8] = (Byte)Data.GetCrc(ArrayNo);
+                                    ArrayNo[8] = Data.GetCrc(ArrayNo);
 
                                     //запись в порт                                    
                                     if (serialPort1.IsOpen)
@@ -260,18 +260,18 @@ namespace PU
                                 Data.UpdateProgressBar(LogDialog.progressBar1, State.lShowRecord, TypeUpdateProgressBar.Step);
                                 Data.UpdateText(LogDialog.label1, State.lShowRecord.ToString(), TypWindows.Log, null);
 
-                                ArrayNo[0] = (Byte)PORTOCOL;
-                                ArrayNo[1] = (Byte)PAKET_TO_POWER_MODULE;
-                                ArrayNo[2] = (Byte)ANSVER_FOR_POWER_MODULE;
-                                ArrayNo[3] = (Byte)Data.IncCounter(Port.ArrayOk[3]);
-                                ArrayNo[4] = (Byte)LENGH_ONE_WINPU;
-                                ArrayNo[5] = (Byte)COMMAND_GET_NEW_LOG;
+                                ArrayNo[0] = PORTOCOL;
+                                ArrayNo[1] = PAKET_TO_POWER_MODULE;
+                                ArrayNo[2] = ANSVER_FOR_POWER_MODULE;
+                                ArrayNo[3] = Data.IncCounter(Port.ArrayOk[3]);
+                                ArrayNo[4] = LENGH_ONE_WINPU;
+                                ArrayNo[5] = COMMAND_GET_NEW_LOG;
 
                                 ItemsLog lowHight = new ItemsLog();
                                 lowHight = Data.IncItemLog((int)State.lAdrressRecord);
                                 ArrayNo[6] = (Byte)lowHight.low;
                                 ArrayNo[7] = (Byte)lowHight.higt;
-                                ArrayNo[8] = (Byte)CHECK_SYMBOLS;
+                                ArrayNo[8] = CHECK_SYMBOLS;
 
                                 if (CSettingProgramm.GetTypeProgram() == TypeProgramm.Debug)
                                 {
@@ -279,7 +279,7 @@ namespace PU
                                                                        + "  " + State.lShowRecord.ToString());
                                 }
 
-                                ArrayNo[8] = (Byte)Data.GetCrc(ArrayNo);
+                                ArrayNo[8] = Data.GetCrc(ArrayNo);
 
                                 //запись в порт                                
                                 if (serialPort1.IsOpen)
@@ -306,21 +306,21 @@ namespace PU
                               // zero and are then filled by Data.SetDateTime. Byte 10 is zero when
                               // GetCrc receives the array.
                               Byte[] ArrayTime = new Byte[11];
-                              ArrayTime[0] = (byte)PORTOCOL;
-                              ArrayTime[1] = (byte)PAKET_TO_POWER_MODULE;
-                              ArrayTime[2] = (byte)ANSVER_FOR_POWER_MODULE;
-                              ArrayTime[3] = (Byte)Data.IncCounter(Port.ArrayOk[3]);
-                              ArrayTime[4] = (Byte)0x05;
-                              ArrayTime[5] = (Byte)0x85;
-                              ArrayTime[6] = (Byte)0x00;
-                              ArrayTime[7] = (Byte)0x00;
-                              ArrayTime[8] = (Byte)0x00;
-                              ArrayTime[9] = (Byte)0x00;
-                              ArrayTime[10] = (Byte)0x00;
+                              ArrayTime[0] = PORTOCOL;
+                              ArrayTime[1] = PAKET_TO_POWER_MODULE;
+                              ArrayTime[2] = ANSVER_FOR_POWER_MODULE;
+                              ArrayTime[3] = Data.IncCounter(Port.ArrayOk[3]);
+                              ArrayTime[4] = 0x05;
+                              ArrayTime[5] = 0x85;
+                              ArrayTime[6] = 0x00;
+                              ArrayTime[7] = 0x00;
+                              ArrayTime[8] = 0x00;
+                              ArrayTime[9] = 0x00;
+                              ArrayTime[10] = 0x00;
 
 
                               Data.SetDateTime(ref ArrayTime);
-                              ArrayTime[10] = (Byte)Data.GetCrc(ArrayTime);
+                              ArrayTime[10] = Data.GetCrc(ArrayTime);
 
                               //запись в порт                              
                               if (serialPort1.IsOpen)
@@ -365,16 +365,16 @@ namespace PU
                                 Data.UpdateProgressBar(ReadConfig.progressBar1, State.lShowRecord, TypeUpdateProgressBar.Value);
                                 Data.UpdateText(ReadConfig.label1, str, TypWindows.IdentificationKey, null);
 
-                                ArrayNo[0] = (byte)PORTOCOL;
-                                ArrayNo[1] = (byte)PAKET_TO_POWER_MODULE;
-                                ArrayNo[2] = (byte)ANSVER_FOR_POWER_MODULE;
-                                ArrayNo[3] = (Byte)Data.IncCounter(Port.ArrayOk[3]);
+                                ArrayNo[0] = PORTOCOL;
+                                ArrayNo[1] = PAKET_TO_POWER_MODULE;
+                                ArrayNo[2] = ANSVER_FOR_POWER_MODULE;
+                                ArrayNo[3] = Data.IncCounter(Port.ArrayOk[3]);
                                 ArrayNo[4] = 0x03;
                                 ArrayNo[5] = COMMAND_GET_TOUCH_MEMORY;
                                 ArrayNo[6] = (Byte)State.nNumberSh;
                                 ArrayNo[7] = (Byte)State.nNumberImemTM;
-                                ArrayNo[8] = (byte)CHECK_SYMBOLS;
-                                ArrayNo[8] = (Byte)Data.GetCrc(ArrayNo);
+                                ArrayNo[8] = CHECK_SYMBOLS;
+                                ArrayNo[8] = Data.GetCrc(ArrayNo);
                                 //запись в порт                              
                                 if (serialPort1.IsOpen)
                                 {
@@ -461,17 +461,17 @@ namespace PU
                                   Data.UpdateProgressBar(ReadConfig.progressBar1, State.lShowRecord, TypeUpdateProgressBar.Value);
                                   Data.UpdateText(ReadConfig.label1, str, TypWindows.IdentificationKey, null);
 
-                                  ArrayReciveOk[0] = (byte)PORTOCOL;
-                                  ArrayReciveOk[1] = (byte)PAKET_TO_POWER_MODULE;
-                                  ArrayReciveOk[2] = (byte)ANSVER_FOR_POWER_MODULE;
-                                  ArrayReciveOk[3] = (Byte)Data.IncCounter(Port.ArrayOk[3]);
+                                  ArrayReciveOk[0] = PORTOCOL;
+                                  ArrayReciveOk[1] = PAKET_TO_POWER_MODULE;
+                                  ArrayReciveOk[2] = ANSVER_FOR_POWER_MODULE;
+                                  ArrayReciveOk[3] = Data.IncCounter(Port.ArrayOk[3]);
                                   // Payload length 2 gives an 8-byte frame. Byte 6 carries the
                                   // configuration address being asked for.
                                   ArrayReciveOk[4] = 0x02;
                                   ArrayReciveOk[5] = COMMAND_GET_CONFIG;
                                   ArrayReciveOk[6] = (Byte)State.nNumberSh;
-                                  ArrayReciveOk[7] = (byte)CHECK_SYMBOLS;
-                                  ArrayReciveOk[7] = (Byte)Data.GetCrc(ArrayReciveOk);
+                                  ArrayReciveOk[7] = CHECK_SYMBOLS;
+                                  ArrayReciveOk[7] = Data.GetCrc(ArrayReciveOk);
 
                                   //запись в порт                                  
                                   if (serialPort1.IsOpen)
@@ -491,16 +491,16 @@ namespace PU
                                 // in this same pass, it handles this same frame.
                                 if (m_lCounter < 5)
                                 {
-                                  ArrayNo[0] = (byte)PORTOCOL;
-                                  ArrayNo[1] = (byte)PAKET_TO_POWER_MODULE;
-                                  ArrayNo[2] = (byte)ANSVER_FOR_POWER_MODULE;
-                                  ArrayNo[3] = (Byte)Data.IncCounter(Port.ArrayOk[3]);
+                                  ArrayNo[0] = PORTOCOL;
+                                  ArrayNo[1] = PAKET_TO_POWER_MODULE;
+                                  ArrayNo[2] = ANSVER_FOR_POWER_MODULE;
+                                  ArrayNo[3] = Data.IncCounter(Port.ArrayOk[3]);
                                   ArrayNo[4] = 0x03;
                                   ArrayNo[5] = COMMAND_GET_TOUCH_MEMORY;
                                   ArrayNo[6] = (Byte)State.nNumberSh;
                                   ArrayNo[7] = (Byte)State.nNumberImemTM;
-                                  ArrayNo[8] = (byte)CHECK_SYMBOLS;
-                                  ArrayNo[8] = (Byte)Data.GetCrc(ArrayNo);
+                                  ArrayNo[8] = CHECK_SYMBOLS;
+                                  ArrayNo[8] = Data.GetCrc(ArrayNo);
                                   //запись в порт                              
                                   if (serialPort1.IsOpen)
                                   {
@@ -643,16 +643,16 @@ namespace PU
                                     || (write != read && !String.IsNullOrEmpty(read) && !String.IsNullOrEmpty(write)))
                                   {
                                     Byte[] Array_NoKey = new Byte[9];
-                                    Array_NoKey[0] = (byte)PORTOCOL;
-                                    Array_NoKey[1] = (byte)PAKET_TO_POWER_MODULE;
-                                    Array_NoKey[2] = (byte)ANSVER_FOR_POWER_MODULE;
-                                    Array_NoKey[3] = (Byte)Data.IncCounter(Port.ArrayOk[3]);
+                                    Array_NoKey[0] = PORTOCOL;
+                                    Array_NoKey[1] = PAKET_TO_POWER_MODULE;
+                                    Array_NoKey[2] = ANSVER_FOR_POWER_MODULE;
+                                    Array_NoKey[3] = Data.IncCounter(Port.ArrayOk[3]);
                                     Array_NoKey[4] = 0x03;
                                     Array_NoKey[5] = COMMAND_DELETE_TOUCH_MEMORY;
                                     Array_NoKey[6] = (Byte)(State.nNumberSh + State.offsetForSaveKey);
                                     Array_NoKey[7] = (Byte)State.nNumberImemTM;
-                                    Array_NoKey[8] = (Byte)CHECK_SYMBOLS;
-                                    Array_NoKey[8] = (Byte)Data.GetCrc(Array_NoKey);
+                                    Array_NoKey[8] = CHECK_SYMBOLS;
+                                    Array_NoKey[8] = Data.GetCrc(Array_NoKey);
 
                                     if (serialPort1.IsOpen)
                                     {
@@ -703,26 +703,26 @@ namespace PU
                                       continue;
                                     }
                                   
-                                    ArrayKey_TM[0] = (byte)PORTOCOL;
-                                    ArrayKey_TM[1] = (byte)PAKET_TO_POWER_MODULE;
-                                    ArrayKey_TM[2] = (byte)ANSVER_FOR_POWER_MODULE;
-                                    ArrayKey_TM[3] = (Byte)Data.IncCounter(Port.ArrayOk[3]);
+                                    ArrayKey_TM[0] = PORTOCOL;
+                                    ArrayKey_TM[1] = PAKET_TO_POWER_MODULE;
+                                    ArrayKey_TM[2] = ANSVER_FOR_POWER_MODULE;
+                                    ArrayKey_TM[3] = Data.IncCounter(Port.ArrayOk[3]);
 
-                                    ArrayKey_TM[4] = (Byte)0x0A;
+                                    ArrayKey_TM[4] = 0x0A;
                                     ArrayKey_TM[5] = COMMAND_SET_TOUCH_MEMORY_KEY;
                                     ArrayKey_TM[6] = (Byte)State.nNumberSh;
                                     ArrayKey_TM[7] = (Byte)State.nNumberImemTM;
-                                    ArrayKey_TM[8] = (Byte)1;//group
+                                    ArrayKey_TM[8] = 1;//group
                                     // The six key bytes are sent in reverse order, HexKey_TM[5]
                                     // first and HexKey_TM[0] last.
-                                    ArrayKey_TM[9] = (Byte)HexKey_TM[5];
-                                    ArrayKey_TM[10] = (Byte)HexKey_TM[4];
-                                    ArrayKey_TM[11] = (Byte)HexKey_TM[3];
-                                    ArrayKey_TM[12] = (Byte)HexKey_TM[2];
-                                    ArrayKey_TM[13] = (Byte)HexKey_TM[1];
-                                    ArrayKey_TM[14] = (Byte)HexKey_TM[0];
-                                    ArrayKey_TM[15] = (byte)CHECK_SYMBOLS;
-                                    ArrayKey_TM[15] = (Byte)Data.GetCrc(ArrayKey_TM);
+                                    ArrayKey_TM[9] = HexKey_TM[5];
+                                    ArrayKey_TM[10] = HexKey_TM[4];
+                                    ArrayKey_TM[11] = HexKey_TM[3];
+                                    ArrayKey_TM[12] = HexKey_TM[2];
+                                    ArrayKey_TM[13] = HexKey_TM[1];
+                                    ArrayKey_TM[14] = HexKey_TM[0];
+                                    ArrayKey_TM[15] = CHECK_SYMBOLS;
+                                    ArrayKey_TM[15] = Data.GetCrc(ArrayKey_TM);
 
                                     //если такой ключ еще не найден
                                     if (!IsExistingKeyFound)
@@ -842,11 +842,11 @@ namespace PU
                                 Byte[] Option_Array = new Byte[24];
 
                                 //записываем адреса процедур
-                                Option_Array[0] = (byte)PORTOCOL;
-                                Option_Array[1] = (byte)PAKET_TO_POWER_MODULE;
-                                Option_Array[2] = (byte)ANSVER_FOR_POWER_MODULE;
-                                Option_Array[3] = (Byte)Data.IncCounter(Port.ArrayOk[3]);
-                                Option_Array[4] = (Byte)0x12;
+                                Option_Array[0] = PORTOCOL;
+                                Option_Array[1] = PAKET_TO_POWER_MODULE;
+                                Option_Array[2] = ANSVER_FOR_POWER_MODULE;
+                                Option_Array[3] = Data.IncCounter(Port.ArrayOk[3]);
+                                Option_Array[4] = 0x12;
                                 Option_Array[5] = COMMAND_SET_CONFIG;
                                 Option_Array[6] = (Byte)State.nNumberSh;
 
@@ -871,7 +871,7 @@ namespace PU
                                 {
                                   Option_Array[7] = (Byte)ListData[0];
                                   Option_Array[8] = 0x00;
-                                  Option_Array[9] = (Byte)0x04;
+                                  Option_Array[9] = 0x04;
                                   // The difference is cast to a byte before it is compared, so the
                                   // cap also catches a negative difference. For example, -1
                                   // becomes 255 and then MAX_KEY_PU. Byte 12 below follows the
@@ -910,16 +910,16 @@ namespace PU
                                 {
                                   // The column index is nNumberSh minus the first key address. The
                                   // range above is capped at MAX_KEY_PU columns.
-                                  Option_Array[7] = (Byte)Data.GetCodeTypeKey(State.nNumberSh - FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_KEY_PU);
+                                  Option_Array[7] = Data.GetCodeTypeKey(State.nNumberSh - FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_KEY_PU);
                                   Option_Array[8] = 0x00;
                                   Option_Array[9] = 0x00;
 
                                   // This cell must hold a bool. Any other value throws, which ends
                                   // the handler with this frame left in ReadInfo.
-                                  Option_Array[10] = (Byte)((bool)ListDataGrid[FiveColumnDataGridView].Rows[(int)State.usOffsetForShKeyPU - 1].Cells[State.nNumberSh - FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_KEY_PU].Value ? 0x20 : 0x00);
+                                  Option_Array[10] = (Byte)((bool)ListDataGrid[FiveColumnDataGridView].Rows[State.usOffsetForShKeyPU - 1].Cells[State.nNumberSh - FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_KEY_PU].Value ? 0x20 : 0x00);
 
                                   int nCount = 0;
-                                  read = Data.CheckGroup(ListDataGrid[FiveColumnDataGridView], 0x01, ref nCount, FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_KEY_PU, (int)State.usOffsetForShKeyPU, 0);
+                                  read = Data.CheckGroup(ListDataGrid[FiveColumnDataGridView], 0x01, ref nCount, FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_KEY_PU, State.usOffsetForShKeyPU, 0);
 
                                   int n = 0;
                                   for (int i = 0; i < Data.COUNT_INPUT_LINE_PU; i++)
@@ -977,7 +977,7 @@ namespace PU
                                 else if (State.nNumberSh >= FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU
                                          && State.nNumberSh < 78 + ((ListData[INDEX_FOR_AMOUNT_RELAY_PU] > Data.MAX_RELAY_PU) ? Data.MAX_RELAY_PU : ListData[INDEX_FOR_AMOUNT_RELAY_PU]))
                                 {
-                                  Option_Array[7] = (Byte)Data.GetCodeTypeRelay(State.nNumberSh - 78);
+                                  Option_Array[7] = Data.GetCodeTypeRelay(State.nNumberSh - 78);
 
                                   // An empty cell in row 8 or row 9 is sent as 0, and 0 is also
                                   // written back into the grid.
@@ -1006,7 +1006,7 @@ namespace PU
                                   Option_Array[10] = (Byte)((bool)ListDataGrid[FourColumnDataGridView].Rows[7].Cells[State.nNumberSh - FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU].Value ? 0x20 : 0x00);
 
                                   int nCountt = 0;
-                                  read = Data.CheckGroup(ListDataGrid[FourColumnDataGridView], 0x01, ref nCountt, FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU, (int)State.usOffsetForShReleayPU, 0);
+                                  read = Data.CheckGroup(ListDataGrid[FourColumnDataGridView], 0x01, ref nCountt, FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU, State.usOffsetForShReleayPU, 0);
                                   Option_Array[11] = (Byte)Convert.ToInt32(read, 2);
 
                                   Option_Array[12] = 0x00;
@@ -1057,7 +1057,7 @@ namespace PU
                                   else if (State.nNumberSh == 148)
                                   {
                                     first = 148;
-                                    Option_Array[9] = (Byte)0x46;
+                                    Option_Array[9] = 0x46;
                                     Option_Array[11] = 0xFF;
                                     Option_Array[12] = 0xFF;
                                     Option_Array[13] = 0xFF;
@@ -1068,13 +1068,13 @@ namespace PU
                                     Option_Array[15] = 0x03;
                                   }
 
-                                  Option_Array[7] = (Byte)Data.GetCodeTypeDeviceInputLinePU(State.nNumberSh - first);
+                                  Option_Array[7] = Data.GetCodeTypeDeviceInputLinePU(State.nNumberSh - first);
 
                                   // A code of 255 means the line has no device, so its whole
                                   // payload stays zero.
                                   if (Option_Array[7] != 255)
                                   {
-                                    Option_Array[8] = (Byte)Data.GetCodeSubTypeDeviceInputLinePU(State.nNumberSh - first);
+                                    Option_Array[8] = Data.GetCodeSubTypeDeviceInputLinePU(State.nNumberSh - first);
 
                                     Option_Array[10] = (Byte)((Data.GetTypeDeviceInputLinePU(State.nNumberSh - first) == TypeDeviceInputLineGMPU.InLoopBP) ? 0x00 : 0x1c);                                    
 
@@ -1255,7 +1255,7 @@ namespace PU
                                   State.nSaveOldStateIndexDevice125 = -1;
                                 }
 
-                                Option_Array[23] = (Byte)Data.GetCrc(Option_Array);
+                                Option_Array[23] = Data.GetCrc(Option_Array);
                                 if (serialPort1.IsOpen
                                  && State.nSaveOldStateIndexDevice125 != State.nNumberSh)
                                 {
@@ -1279,8 +1279,8 @@ namespace PU
                                 // is then replaced, and byte 6 gets the CRC. Both flags are
                                 // cleared after this one send.
                                 Data.SetDefaultReset(ref Array_RESET, Port.ArrayOk[3]);
-                                Array_RESET[3] = (Byte)Data.IncCounter(Port.ArrayOk[3]);
-                                Array_RESET[6] = (Byte)Data.GetCrc(Array_RESET);
+                                Array_RESET[3] = Data.IncCounter(Port.ArrayOk[3]);
+                                Array_RESET[6] = Data.GetCrc(Array_RESET);
 
                                 //запись в порт                                
                                 if (serialPort1.IsOpen)
@@ -1310,7 +1310,7 @@ namespace PU
                                 // by SetDefaultReset. This flag is not cleared here, so the
                                 // request goes out for every accepted frame.
                                 Array_RESET[1] = Port.ArrayOk[1];
-                                Array_RESET[6] = (Byte)Data.GetCrc(Array_RESET);
+                                Array_RESET[6] = Data.GetCrc(Array_RESET);
 
                                 //запись в порт                                
                                 if (serialPort1.IsOpen)
@@ -1381,7 +1381,7 @@ namespace PU
                     // A frame with another type byte is skipped whole once it has fully arrived.
                     // If it is only partly there, the whole buffer is cleared, including any bytes
                     // after it.
-                    int nPaketLen = (int)ReadInfo[4];
+                    int nPaketLen = ReadInfo[4];
 
                     if (ReadInfo.Count >= 6 + nPaketLen)
                     {

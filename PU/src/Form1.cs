@@ -149,12 +149,12 @@ namespace PU
 
     private delegate void OnToolStrip(ToolStrip TexForChange, string moreText, Form1 form, int nIndex);
 
-    private const int PORTOCOL = ReadData.PORTOCOL;
-    private const int ANSVER_FOR_POWER_MODULE = ReadData.ANSVER_FOR_POWER_MODULE;
-    private const int SERVER_POWER_MODULE = ReadData.SERVER_POWER_MODULE;
-    private const int PAKET_TO_POWER_MODULE = ReadData.PAKET_TO_POWER_MODULE;
-    private const int CHECK_SYMBOLS = ReadData.CHECK_SYMBOLS;
-    private const int LENGH_ONE_WINPU = 3;
+    private const byte PORTOCOL = ReadData.PORTOCOL;
+    private const byte ANSVER_FOR_POWER_MODULE = ReadData.ANSVER_FOR_POWER_MODULE;
+    private const byte SERVER_POWER_MODULE = ReadData.SERVER_POWER_MODULE;
+    private const byte PAKET_TO_POWER_MODULE = ReadData.PAKET_TO_POWER_MODULE;
+    private const byte CHECK_SYMBOLS = ReadData.CHECK_SYMBOLS;
+    private const byte LENGH_ONE_WINPU = 3;
     private const byte COMMAND_GET_CONFIG = ReadData.COMMAND_GET_CONFIG;
     private const byte COMMAND_SET_CONFIG = ReadData.COMMAND_SET_CONFIG;
     private const byte COMMAND_GET_TOUCH_MEMORY = ReadData.COMMAND_GET_TOUCH_MEMORY;
@@ -732,7 +732,7 @@ namespace PU
       {
         col8[i] = new DataGridViewTelefonColumn();
         col8[i].HeaderText = "Телефон " + (i + 1).ToString();
-        col8[i].Name = "Tel".ToString();
+        col8[i].Name = "Tel";
       }
 
       this.dataGridView8.Columns.AddRange(col8);
