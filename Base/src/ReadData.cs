@@ -32,8 +32,8 @@ namespace Base
     public const int ONLY_GSM_SETTING = 128;
     public const int FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_KEY_PU = 42;
     public const int FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU = 78;
-    public const int FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_146LCDZP_PU = 129;
-    public const int LAST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_146LCDZP_PU = 148;
+    public const int FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_INPUT_LINE_PU = 129;
+    public const int LAST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_INPUT_LINE_PU = 148;
     public const int FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_NUMBER_TELEPHONE_PU = 200;
     public const int FIRST_ADDRESS_READ_PARAMETERS_CONTROL_TELEPHONE_PU = 208;
     public const int FIRST_ADDRESS_READ_PARAMETERS_LIMIT_THRESHOLD_PU = 216;
@@ -367,7 +367,7 @@ namespace Base
       {
         m_ReadBeforeLine[address] = data;
       }
-      else if (address >= FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_146LCDZP_PU && address <= LAST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_146LCDZP_PU)
+      else if (address >= FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_INPUT_LINE_PU && address <= LAST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_INPUT_LINE_PU)
       {
         // Адрес линии - как при записи: 129-136 -> 2-9, 137-147 -> 9-19, 148 -> 0
         int nLine = address - 127;
@@ -393,7 +393,7 @@ namespace Base
         string text = DescriptionTypDevice.NameTypeDevicePU[GetCodeSubTypeDeviceInputLinePU(nLine)];
         OnControl(grid, delegate { grid.Rows[nLine].Cells[0].Value = text; });
 
-        if (address == LAST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_146LCDZP_PU)
+        if (address == LAST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_INPUT_LINE_PU)
         {
           ReadRelayAndKey(grids, listData);
         }

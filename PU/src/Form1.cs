@@ -147,7 +147,7 @@ namespace PU
     /// </summary>
     private bool m_bTimerRead = false;
 
-    private delegate void OnToolStrip(ToolStrip TexForChange, string moreText, Form1 form, int nIndex);
+    private delegate void OnToolStrip(ToolStrip toolStrip, string moreText, Form1 form, int nIndex);
 
     private const byte PORTOCOL = ReadData.PORTOCOL;
     private const byte ANSVER_FOR_POWER_MODULE = ReadData.ANSVER_FOR_POWER_MODULE;
@@ -161,6 +161,8 @@ namespace PU
     private const byte COMMAND_SET_TOUCH_MEMORY_KEY = ReadData.COMMAND_SET_TOUCH_MEMORY_KEY;
     private const byte COMMAND_DELETE_TOUCH_MEMORY = ReadData.COMMAND_DELETE_TOUCH_MEMORY;
     private const byte COMMAND_GET_NEW_LOG = ReadData.COMMAND_GET_NEW_LOG;
+    private const byte COMMAND_TIME = ReadData.COMMAND_TIME;
+    private const int ADDRESS_DEVICE_PU = ReadData.ADDRESS_DEVICE_PU;
     private const int ONLY_GSM_SETTING = ReadData.ONLY_GSM_SETTING;
     private const int FirstColumnDataGridView = 0;
     private const int ThreeColumnDataGridView = 3;
@@ -174,7 +176,7 @@ namespace PU
     private const int INDEX_SENSOR_125 = 1;
     private const int FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_KEY_PU = ReadData.FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_KEY_PU;
     private const int FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU = ReadData.FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU;
-    private const int FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_146LCDZP_PU = ReadData.FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_146LCDZP_PU;
+    private const int FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_INPUT_LINE_PU = ReadData.FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_INPUT_LINE_PU;
     private const int FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_NUMBER_TELEPHONE_PU = ReadData.FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_NUMBER_TELEPHONE_PU;
     private const int FIRST_ADDRESS_READ_PARAMETERS_CONTROL_TELEPHONE_PU = ReadData.FIRST_ADDRESS_READ_PARAMETERS_CONTROL_TELEPHONE_PU;
     private const int FIRST_ADDRESS_READ_PARAMETERS_LIMIT_THRESHOLD_PU = ReadData.FIRST_ADDRESS_READ_PARAMETERS_LIMIT_THRESHOLD_PU;
@@ -209,14 +211,14 @@ namespace PU
 
       m_form = this;
 
-      // The port list is marked once before it is filled and again at 180 after the ini path
+      // The port list is marked once before it is filled and again below, after the ini path
       // changes.
       Control.LightListComPort(this, toolStripComboBox1, LightComPort.Adapter);
 
       Data = new Base.ReadData(TypeDeviceGM.ПУ);
 
       // SaveConfig is pointed at TypeProgramm.cn and the program type is read here. This must come
-      // before CConfigPort is built at 147 and before the checks at 802 and 812, because all of
+      // before CConfigPort is built and before the program type checks below, because all of
       // them use GetTypeProgram().
       SaveConfig.PathIniFile(Base.State.strPath_Direct + "TypeProgramm.cn");
       SaveConfig.ReadTypeProgram();
@@ -430,7 +432,7 @@ namespace PU
       }
 
       // Relay and key defaults are built for units 1-19 from the type now stored for each line.
-      // Unit 0 is skipped. Unit 1 was already initialised as ПЦН at 276 and gets the same type
+      // Unit 0 is skipped. Unit 1 was already initialised as ПЦН above and gets the same type
       // again here.
       for (int i = 1; i < 20; i++)
       {
@@ -519,9 +521,9 @@ namespace PU
       ListDataGrid.Add(dataGridView4);
 
       // создаем столбцы
-      DataGridViewTextBoxColumn[] col5 = new DataGridViewTextBoxColumn[35];
+      DataGridViewTextBoxColumn[] col5 = new DataGridViewTextBoxColumn[NUMBER_RELAY_PU];
 
-      for (int i = 0; i < 35; i++)
+      for (int i = 0; i < NUMBER_RELAY_PU; i++)
       {
         col5[i] = new DataGridViewTextBoxColumn();
         col5[i].HeaderText = "Реле " + (i + 1).ToString();
@@ -539,7 +541,7 @@ namespace PU
       {
       row = new DataGridViewRow();
 
-        for (int k = 0; k < 35; k++)
+        for (int k = 0; k < NUMBER_RELAY_PU; k++)
         {
           if (j == 0)
           {
@@ -616,7 +618,7 @@ namespace PU
 
       // All 35 relay columns are created, but every column from usOffsetForShReleayPU onward is
       // hidden. Only the first usOffsetForShReleayPU columns stay visible.
-      for (int i = State.usOffsetForShReleayPU + 0; i < 35; i++)
+      for (int i = State.usOffsetForShReleayPU; i < NUMBER_RELAY_PU; i++)
       {
         dataGridView5.Columns[i].Visible = false;
       }
@@ -639,7 +641,7 @@ namespace PU
 
       // Row 0 is filled only after the SetTypeRelay calls above, so the short text shows the types
       // just assigned.
-      for (int i = 0; i < 35; i++)
+      for (int i = 0; i < NUMBER_RELAY_PU; i++)
       {
           this.dataGridView5.Rows[0].Cells[i].Value = Data.GetTypeRelayTextReduction(i);
       }
@@ -647,9 +649,9 @@ namespace PU
       ListDataGrid.Add(dataGridView5);
 
       // создаем столбцы
-      DataGridViewTextBoxColumn[] col6 = new DataGridViewTextBoxColumn[36];
+      DataGridViewTextBoxColumn[] col6 = new DataGridViewTextBoxColumn[NUMBER_KEY_PU];
 
-      for (int i = 0; i < 36; i++)
+      for (int i = 0; i < NUMBER_KEY_PU; i++)
       {
         col6[i] = new DataGridViewTextBoxColumn();
         col6[i].HeaderText = "Ключ К" + (i + 1).ToString();
@@ -665,7 +667,7 @@ namespace PU
       {
         row = new DataGridViewRow();
 
-        for (int k = 0; k < 36; k++)
+        for (int k = 0; k < NUMBER_KEY_PU; k++)
         {
           if (j == 0)
           {
@@ -714,7 +716,7 @@ namespace PU
       }
 
       // Filled after SetTypeKey, so the text matches the type set for each column.
-      for (int i = 0; i < 36; i++)
+      for (int i = 0; i < NUMBER_KEY_PU; i++)
       {
         this.dataGridView6.Rows[0].Cells[i].Value = Data.GetTypeKeyTextReduction(i);
       }
