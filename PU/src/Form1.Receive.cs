@@ -110,27 +110,27 @@ namespace PU
                           // byte of 3 needs 9 bytes in ReadInfo.
                           if (nLen + 6 <= ReadInfo.Count)
                           {
-                            Byte[] TempMass = new Byte[nLen + 6];
-                            Byte[] ArrayReciveOk = new Byte[8];
-                            Byte[] ArrayNo = new Byte[9];
+                            Byte[] frame = new Byte[nLen + 6];
+                            Byte[] ArrayGetConfig = new Byte[8];
+                            Byte[] ArrayRequest = new Byte[9];
 
-                            bool bEraseRecord = false;
+                            bool bAccepted = false;
                             for (int i = 0; i < nLen + 6; i++)
                             {
-                              TempMass[i] = ReadInfo[i];
+                              frame[i] = ReadInfo[i];
                             }
 
                             // SERVER_POWER_MODULE frames only update the clock shown in the status
                             // strip. They are not counted and they do not change Port.ArrayOk[3].
                             if (SERVER_POWER_MODULE != ReadInfo[1])
                             {
-                              // bEraseRecord is what Data.GetData returns for the received frame.
+                              // bAccepted is what Data.GetData returns for the received frame.
                               // Every operation block below acts only when it is true, so a frame
                               // it rejects gets no reply from them.
-                              bEraseRecord = Data.GetData(TempMass, TypeDeviceGM.PU, ListDataGrid, ListData);
+                              bAccepted = Data.GetData(frame, TypeDeviceGM.PU, ListDataGrid, ListData);
                               // The received sequence byte is kept in Port.ArrayOk[3]. Every
                               // request built below puts Data.IncCounter of that value at index 3.
-                              Port.ArrayOk[3] = TempMass[3];
+                              Port.ArrayOk[3] = frame[3];
 
                               if (serialPort1.IsOpen)
                               {
@@ -141,9 +141,9 @@ namespace PU
                             }
                             else
                             {
-                              if (Data.GetData(TempMass, TypeDeviceGM.PU, null, null))
+                              if (Data.GetData(frame, TypeDeviceGM.PU, null, null))
                               {
-                                Data.GetTime(statusStrip1, TempMass, toolStrip1, TypeDeviceGM.PU);
+                                Data.GetTime(statusStrip1, frame, toolStrip1, TypeDeviceGM.PU);
                               }
                             }
 
@@ -155,7 +155,7 @@ namespace PU
                              && !State.bCloseDlgTime && !State.bSetTimeDevice
                              && !State.bLoadKeyTM && !State.bLoadConfig && !State.bGetInfoSystem)
                             {
-                              if (bEraseRecord)
+                              if (bAccepted)
                               {                                
                                 if (State.bTransledLog)
                                 {
@@ -166,30 +166,29 @@ namespace PU
                                   // restarts, so this happens on every fifth accepted frame.
                                   if (m_lCounter > 3)
                                   {
-                                    ArrayNo[0] = PORTOCOL;
-                                    ArrayNo[1] = PAKET_TO_POWER_MODULE;
-                                    ArrayNo[2] = ANSVER_FOR_POWER_MODULE;
-                                    ArrayNo[3] = Data.IncCounter(Port.ArrayOk[3]);
+                                    ArrayRequest[0] = PORTOCOL;
+                                    ArrayRequest[1] = PAKET_TO_POWER_MODULE;
+                                    ArrayRequest[2] = ANSVER_FOR_POWER_MODULE;
+                                    ArrayRequest[3] = Data.IncCounter(Port.ArrayOk[3]);
                                     // The payload length comes from LENGH_ONE_WINPU. For this
                                     // 9-byte frame it has to be 3 under the n + 6 rule.
-                                    ArrayNo[4] = LENGH_ONE_WINPU;
-                                    ArrayNo[5] = COMMAND_GET_NEW_LOG;
+                                    ArrayRequest[4] = LENGH_ONE_WINPU;
+                                    ArrayRequest[5] = COMMAND_GET_NEW_LOG;
 
-                                    ItemsLog lowHight = new ItemsLog();
-                                    lowHight = Data.IncItemLog((int)State.lAdrressRecord);
+                                    ItemsLog address = Data.IncItemLog((int)State.lAdrressRecord);
 
-                                    ArrayNo[6] = (Byte)lowHight.low;
-                                    ArrayNo[7] = (Byte)lowHight.higt;
-                                    ArrayNo[8] = CHECK_SYMBOLS;
+                                    ArrayRequest[6] = (Byte)address.low;
+                                    ArrayRequest[7] = (Byte)address.higt;
+                                    ArrayRequest[8] = CHECK_SYMBOLS;
                                     // The last byte holds CHECK_SYMBOLS when the array is passed
                                     // to GetCrc, and then takes the result. The same order is kept
                                     // in the other request frames built here.
-                                    ArrayNo[8] = Data.GetCrc(ArrayNo);
+                                    ArrayRequest[8] = Data.GetCrc(ArrayRequest);
 
                                     //запись в порт                                    
                                     if (serialPort1.IsOpen)
                                     {
-                                      serialPort1.Write(ArrayNo, 0, ArrayNo.Length);
+                                      serialPort1.Write(ArrayRequest, 0, ArrayRequest.Length);
                                     }                                    
 
                                     if (CSettingProgramm.GetTypeProgram() == TypeProgramm.Debug)
@@ -226,7 +225,7 @@ namespace PU
 
                             if (State.bReadLog)
                             {
-                              if (bEraseRecord)
+                              if (bAccepted)
                               {
                                 State.bReadLog = false;
                                 m_lCounter = 0;
@@ -260,18 +259,17 @@ namespace PU
                                 Data.UpdateProgressBar(LogDialog.progressBar1, State.lShowRecord, TypeUpdateProgressBar.Step);
                                 Data.UpdateText(LogDialog.label1, State.lShowRecord.ToString(), TypWindows.Log, null);
 
-                                ArrayNo[0] = PORTOCOL;
-                                ArrayNo[1] = PAKET_TO_POWER_MODULE;
-                                ArrayNo[2] = ANSVER_FOR_POWER_MODULE;
-                                ArrayNo[3] = Data.IncCounter(Port.ArrayOk[3]);
-                                ArrayNo[4] = LENGH_ONE_WINPU;
-                                ArrayNo[5] = COMMAND_GET_NEW_LOG;
+                                ArrayRequest[0] = PORTOCOL;
+                                ArrayRequest[1] = PAKET_TO_POWER_MODULE;
+                                ArrayRequest[2] = ANSVER_FOR_POWER_MODULE;
+                                ArrayRequest[3] = Data.IncCounter(Port.ArrayOk[3]);
+                                ArrayRequest[4] = LENGH_ONE_WINPU;
+                                ArrayRequest[5] = COMMAND_GET_NEW_LOG;
 
-                                ItemsLog lowHight = new ItemsLog();
-                                lowHight = Data.IncItemLog((int)State.lAdrressRecord);
-                                ArrayNo[6] = (Byte)lowHight.low;
-                                ArrayNo[7] = (Byte)lowHight.higt;
-                                ArrayNo[8] = CHECK_SYMBOLS;
+                                ItemsLog address = Data.IncItemLog((int)State.lAdrressRecord);
+                                ArrayRequest[6] = (Byte)address.low;
+                                ArrayRequest[7] = (Byte)address.higt;
+                                ArrayRequest[8] = CHECK_SYMBOLS;
 
                                 if (CSettingProgramm.GetTypeProgram() == TypeProgramm.Debug)
                                 {
@@ -279,12 +277,12 @@ namespace PU
                                                                        + "  " + State.lShowRecord.ToString());
                                 }
 
-                                ArrayNo[8] = Data.GetCrc(ArrayNo);
+                                ArrayRequest[8] = Data.GetCrc(ArrayRequest);
 
                                 //запись в порт                                
                                 if (serialPort1.IsOpen)
                                 {
-                                  serialPort1.Write(ArrayNo, 0, ArrayNo.Length);
+                                  serialPort1.Write(ArrayRequest, 0, ArrayRequest.Length);
                                 }
 
                                 State.bMessageError = false;
@@ -311,7 +309,7 @@ namespace PU
                               ArrayTime[2] = ANSVER_FOR_POWER_MODULE;
                               ArrayTime[3] = Data.IncCounter(Port.ArrayOk[3]);
                               ArrayTime[4] = 0x05;
-                              ArrayTime[5] = 0x85;
+                              ArrayTime[5] = COMMAND_TIME;
                               ArrayTime[6] = 0x00;
                               ArrayTime[7] = 0x00;
                               ArrayTime[8] = 0x00;
@@ -333,14 +331,13 @@ namespace PU
                             //читаем ключи из ПУ
                             if (State.bLoadKeyTM)
                             {
-                              if (bEraseRecord)
+                              if (bAccepted)
                               {                                
                                 // This branch never moves nNumberSh or nNumberImemTM forward. Key
                                 // reading counts as finished once nNumberSh is above 1.
                                 if (State.nNumberSh > 1)
                                 {
-                                  string strDone = null;
-                                  strDone = "Настройки прочитаны";
+                                  string strDone = "Настройки прочитаны";
 
                                   State.bOpenWindow = false;
                                   State.bLoadKeyTM = false;
@@ -358,27 +355,26 @@ namespace PU
                                   continue;
                                 }
 
-                                string str = null;
-                                str = "Ключи Touch Memory управления ШС";
+                                string str = "Ключи Touch Memory управления ШС";
 
 
                                 Data.UpdateProgressBar(ReadConfig.progressBar1, State.lShowRecord, TypeUpdateProgressBar.Value);
                                 Data.UpdateText(ReadConfig.label1, str, TypWindows.IdentificationKey, null);
 
-                                ArrayNo[0] = PORTOCOL;
-                                ArrayNo[1] = PAKET_TO_POWER_MODULE;
-                                ArrayNo[2] = ANSVER_FOR_POWER_MODULE;
-                                ArrayNo[3] = Data.IncCounter(Port.ArrayOk[3]);
-                                ArrayNo[4] = 0x03;
-                                ArrayNo[5] = COMMAND_GET_TOUCH_MEMORY;
-                                ArrayNo[6] = (Byte)State.nNumberSh;
-                                ArrayNo[7] = (Byte)State.nNumberImemTM;
-                                ArrayNo[8] = CHECK_SYMBOLS;
-                                ArrayNo[8] = Data.GetCrc(ArrayNo);
+                                ArrayRequest[0] = PORTOCOL;
+                                ArrayRequest[1] = PAKET_TO_POWER_MODULE;
+                                ArrayRequest[2] = ANSVER_FOR_POWER_MODULE;
+                                ArrayRequest[3] = Data.IncCounter(Port.ArrayOk[3]);
+                                ArrayRequest[4] = LENGH_ONE_WINPU;
+                                ArrayRequest[5] = COMMAND_GET_TOUCH_MEMORY;
+                                ArrayRequest[6] = (Byte)State.nNumberSh;
+                                ArrayRequest[7] = (Byte)State.nNumberImemTM;
+                                ArrayRequest[8] = CHECK_SYMBOLS;
+                                ArrayRequest[8] = Data.GetCrc(ArrayRequest);
                                 //запись в порт                              
                                 if (serialPort1.IsOpen)
                                 {
-                                  serialPort1.Write(ArrayNo, 0, ArrayNo.Length);
+                                  serialPort1.Write(ArrayRequest, 0, ArrayRequest.Length);
                                 }
                               }
                             }                           
@@ -386,7 +382,7 @@ namespace PU
                             //загрузка настроек
                             if (State.bLoadConfig)
                             {
-                              if (bEraseRecord)
+                              if (bAccepted)
                               {
                                 AutoStartDialogOrUpdate(toolStrip1, "", this, 2);
 
@@ -461,22 +457,22 @@ namespace PU
                                   Data.UpdateProgressBar(ReadConfig.progressBar1, State.lShowRecord, TypeUpdateProgressBar.Value);
                                   Data.UpdateText(ReadConfig.label1, str, TypWindows.IdentificationKey, null);
 
-                                  ArrayReciveOk[0] = PORTOCOL;
-                                  ArrayReciveOk[1] = PAKET_TO_POWER_MODULE;
-                                  ArrayReciveOk[2] = ANSVER_FOR_POWER_MODULE;
-                                  ArrayReciveOk[3] = Data.IncCounter(Port.ArrayOk[3]);
+                                  ArrayGetConfig[0] = PORTOCOL;
+                                  ArrayGetConfig[1] = PAKET_TO_POWER_MODULE;
+                                  ArrayGetConfig[2] = ANSVER_FOR_POWER_MODULE;
+                                  ArrayGetConfig[3] = Data.IncCounter(Port.ArrayOk[3]);
                                   // Payload length 2 gives an 8-byte frame. Byte 6 carries the
                                   // configuration address being asked for.
-                                  ArrayReciveOk[4] = 0x02;
-                                  ArrayReciveOk[5] = COMMAND_GET_CONFIG;
-                                  ArrayReciveOk[6] = (Byte)State.nNumberSh;
-                                  ArrayReciveOk[7] = CHECK_SYMBOLS;
-                                  ArrayReciveOk[7] = Data.GetCrc(ArrayReciveOk);
+                                  ArrayGetConfig[4] = 0x02;
+                                  ArrayGetConfig[5] = COMMAND_GET_CONFIG;
+                                  ArrayGetConfig[6] = (Byte)State.nNumberSh;
+                                  ArrayGetConfig[7] = CHECK_SYMBOLS;
+                                  ArrayGetConfig[7] = Data.GetCrc(ArrayGetConfig);
 
                                   //запись в порт                                  
                                   if (serialPort1.IsOpen)
                                   {
-                                    serialPort1.Write(ArrayReciveOk, 0, ArrayReciveOk.Length);
+                                    serialPort1.Write(ArrayGetConfig, 0, ArrayGetConfig.Length);
                                   }
                                 }
                               }
@@ -484,27 +480,27 @@ namespace PU
 
                             if (State.bGetKeyFromDevice)
                             {
-                              if (bEraseRecord)
+                              if (bAccepted)
                               {
                                 // The slot is asked for again until m_lCounter reaches 5. After
                                 // that, bSaveKeyTM is turned on. Because the save block comes next
                                 // in this same pass, it handles this same frame.
                                 if (m_lCounter < 5)
                                 {
-                                  ArrayNo[0] = PORTOCOL;
-                                  ArrayNo[1] = PAKET_TO_POWER_MODULE;
-                                  ArrayNo[2] = ANSVER_FOR_POWER_MODULE;
-                                  ArrayNo[3] = Data.IncCounter(Port.ArrayOk[3]);
-                                  ArrayNo[4] = 0x03;
-                                  ArrayNo[5] = COMMAND_GET_TOUCH_MEMORY;
-                                  ArrayNo[6] = (Byte)State.nNumberSh;
-                                  ArrayNo[7] = (Byte)State.nNumberImemTM;
-                                  ArrayNo[8] = CHECK_SYMBOLS;
-                                  ArrayNo[8] = Data.GetCrc(ArrayNo);
+                                  ArrayRequest[0] = PORTOCOL;
+                                  ArrayRequest[1] = PAKET_TO_POWER_MODULE;
+                                  ArrayRequest[2] = ANSVER_FOR_POWER_MODULE;
+                                  ArrayRequest[3] = Data.IncCounter(Port.ArrayOk[3]);
+                                  ArrayRequest[4] = LENGH_ONE_WINPU;
+                                  ArrayRequest[5] = COMMAND_GET_TOUCH_MEMORY;
+                                  ArrayRequest[6] = (Byte)State.nNumberSh;
+                                  ArrayRequest[7] = (Byte)State.nNumberImemTM;
+                                  ArrayRequest[8] = CHECK_SYMBOLS;
+                                  ArrayRequest[8] = Data.GetCrc(ArrayRequest);
                                   //запись в порт                              
                                   if (serialPort1.IsOpen)
                                   {
-                                    serialPort1.Write(ArrayNo, 0, ArrayNo.Length);
+                                    serialPort1.Write(ArrayRequest, 0, ArrayRequest.Length);
                                   }
                                 }
                                 else
@@ -517,7 +513,7 @@ namespace PU
                             //сохраняем ключи
                             if (State.bSaveKeyTM)
                             {
-                              if (bEraseRecord)
+                              if (bAccepted)
                               {
                                 //Создаем пакет для записи ключей
                                 Byte[] ArrayKey_TM = new Byte[16];
@@ -647,7 +643,7 @@ namespace PU
                                     Array_NoKey[1] = PAKET_TO_POWER_MODULE;
                                     Array_NoKey[2] = ANSVER_FOR_POWER_MODULE;
                                     Array_NoKey[3] = Data.IncCounter(Port.ArrayOk[3]);
-                                    Array_NoKey[4] = 0x03;
+                                    Array_NoKey[4] = LENGH_ONE_WINPU;
                                     Array_NoKey[5] = COMMAND_DELETE_TOUCH_MEMORY;
                                     Array_NoKey[6] = (Byte)(State.nNumberSh + State.offsetForSaveKey);
                                     Array_NoKey[7] = (Byte)State.nNumberImemTM;
@@ -660,9 +656,7 @@ namespace PU
 
                                       if (CSettingProgramm.GetTypeProgram() == TypeProgramm.Debug)
                                       {
-                                        String strr = read;
-
-                                        CError.WriteProtocolFile(" Удаление ключа ТМ " + strr + " ШС"
+                                        CError.WriteProtocolFile(" Удаление ключа ТМ " + read + " ШС"
                                                                         + State.nNumberSh.ToString() + " ТМ"
                                                                         + State.nNumberImemTM.ToString());
                                       }
@@ -734,13 +728,13 @@ namespace PU
 
                                         if (CSettingProgramm.GetTypeProgram() == TypeProgramm.Debug)
                                         {
-                                          String strr = null;
+                                          String strKey = null;
                                           for (int i = 9; i < ArrayKey_TM.Length; i++)
                                           {
-                                            strr += Convert.ToString(ArrayKey_TM[i], 16);
+                                            strKey += Convert.ToString(ArrayKey_TM[i], 16);
                                           }
 
-                                          CError.WriteProtocolFile(" Сохранение ключа ТМ " + strr + " ШС"
+                                          CError.WriteProtocolFile(" Сохранение ключа ТМ " + strKey + " ШС"
                                                                           + State.nNumberSh.ToString() + " ТМ"
                                                                           + State.nNumberImemTM.ToString());
                                         }
@@ -769,7 +763,7 @@ namespace PU
                             //сохранение настроек
                             if (State.bSaveConfig)
                             {
-                              if (bEraseRecord)
+                              if (bAccepted)
                               {
                                 // Once the last configuration address has been written, the state
                                 // moves on to saving keys from group 1, slot 1. An acknowledgement
@@ -857,7 +851,7 @@ namespace PU
                                 Option_Array[17] = 0x00;
                                 Option_Array[19] = 0x00;
 
-                                if (127 == State.nNumberSh)
+                                if (ADDRESS_DEVICE_PU == State.nNumberSh)
                                 {
                                   Option_Array[7] = (Byte)Convert.ToInt32(ListDataGrid[FirstColumnDataGridView].Rows[0].Cells[0].Value);
                                   Option_Array[9] = 0x00;
@@ -889,19 +883,19 @@ namespace PU
 
                                   Option_Array[11] = (Byte)Data.GetTypeRelayForDevice(1).Count();
 
-                                  string str1 = null;
+                                  string strLines = null;
                                   for (int i = MAX_INPUT_LINE_PU; i > 0; i--)
                                   {
                                     if (Data.GetCodeTypeDeviceInputLinePU(i) != 255)
                                     {
-                                      str1 += "1";
+                                      strLines += "1";
                                     }
                                     else
                                     {
-                                      str1 += "0";
+                                      strLines += "0";
                                     }
                                   }
-                                  Option_Array[13] = (Byte)Convert.ToInt32(str1, 2);
+                                  Option_Array[13] = (Byte)Convert.ToInt32(strLines, 2);
 
                                   Option_Array[14] = 0x00;
                                 }
@@ -975,15 +969,15 @@ namespace PU
                                   }
                                 }
                                 else if (State.nNumberSh >= FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU
-                                         && State.nNumberSh < 78 + ((ListData[INDEX_FOR_AMOUNT_RELAY_PU] > Data.MAX_RELAY_PU) ? Data.MAX_RELAY_PU : ListData[INDEX_FOR_AMOUNT_RELAY_PU]))
+                                         && State.nNumberSh < FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU + ((ListData[INDEX_FOR_AMOUNT_RELAY_PU] > Data.MAX_RELAY_PU) ? Data.MAX_RELAY_PU : ListData[INDEX_FOR_AMOUNT_RELAY_PU]))
                                 {
-                                  Option_Array[7] = Data.GetCodeTypeRelay(State.nNumberSh - 78);
+                                  Option_Array[7] = Data.GetCodeTypeRelay(State.nNumberSh - FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU);
 
                                   // An empty cell in row 8 or row 9 is sent as 0, and 0 is also
                                   // written back into the grid.
                                   if (!String.IsNullOrEmpty(ListDataGrid[FourColumnDataGridView].Rows[8].Cells[State.nNumberSh - FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU].Value?.ToString()))
                                   {
-                                    Option_Array[8] = (Byte)Convert.ToInt32(ListDataGrid[FourColumnDataGridView].Rows[8].Cells[State.nNumberSh - 78].Value.ToString(), 10);
+                                    Option_Array[8] = (Byte)Convert.ToInt32(ListDataGrid[FourColumnDataGridView].Rows[8].Cells[State.nNumberSh - FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU].Value.ToString(), 10);
                                   }
                                   else
                                   {
@@ -1005,8 +999,8 @@ namespace PU
 
                                   Option_Array[10] = (Byte)((bool)ListDataGrid[FourColumnDataGridView].Rows[7].Cells[State.nNumberSh - FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU].Value ? 0x20 : 0x00);
 
-                                  int nCountt = 0;
-                                  read = Data.CheckGroup(ListDataGrid[FourColumnDataGridView], 0x01, ref nCountt, FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU, State.usOffsetForShReleayPU, 0);
+                                  int nCount = 0;
+                                  read = Data.CheckGroup(ListDataGrid[FourColumnDataGridView], 0x01, ref nCount, FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_RELAY_PU, State.usOffsetForShReleayPU, 0);
                                   Option_Array[11] = (Byte)Convert.ToInt32(read, 2);
 
                                   Option_Array[12] = 0x00;
@@ -1039,7 +1033,7 @@ namespace PU
                                     State.nIndexDevice125 = -1;
                                   }
                                 }
-                                else if (State.nNumberSh >= FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_146LCDZP_PU
+                                else if (State.nNumberSh >= FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_INPUT_LINE_PU
                                          && State.nNumberSh < 149)
                                 {
                                   int first = 127;
@@ -1103,8 +1097,7 @@ namespace PU
                                 else if (State.nNumberSh >= FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_NUMBER_TELEPHONE_PU
                                          && State.nNumberSh < FIRST_ADDRESS_READ_CONSEQUENTIAL_PARAMETERS_NUMBER_TELEPHONE_PU + 8)
                                 {
-                                  DataGridView dgw = null;
-                                  dgw = ListDataGrid[Data.INDEX_FOR_TELEPHONE_SETTING_GRIDVIEW];
+                                  DataGridView dgw = ListDataGrid[Data.INDEX_FOR_TELEPHONE_SETTING_GRIDVIEW];
                                   read = null;
                                   String str_number = null;
 
@@ -1141,8 +1134,7 @@ namespace PU
                                 else if (State.nNumberSh >= FIRST_ADDRESS_READ_PARAMETERS_CONTROL_TELEPHONE_PU
                                         && State.nNumberSh < FIRST_ADDRESS_READ_PARAMETERS_CONTROL_TELEPHONE_PU + 8)
                                 {
-                                  DataGridView dgw = null;
-                                  dgw = ListDataGrid[Data.INDEX_FOR_TELEPHONE_SETTING_GRIDVIEW];
+                                  DataGridView dgw = ListDataGrid[Data.INDEX_FOR_TELEPHONE_SETTING_GRIDVIEW];
                                   // An empty result leaves byte 7 or byte 8 at 0, as allocated.
                                   read = Data.GetSettngSMS(TypeDeviceGM.PU, dgw, Data.OFFSET_FOR_SETTING_PARAMETERS_CONTROL_TELEPHONE, State.nNumberSh - FIRST_ADDRESS_READ_PARAMETERS_CONTROL_TELEPHONE_PU);
                                   if (!String.IsNullOrEmpty(read))
@@ -1182,8 +1174,7 @@ namespace PU
                                 }
                                 else if (State.nNumberSh == FIRST_ADDRESS_READ_PARAMETERS_LIMIT_THRESHOLD_PU)
                                 {
-                                  DataGridView dgw = null;
-                                  dgw = ListDataGrid[8];
+                                  DataGridView dgw = ListDataGrid[8];
 
                                   // An empty limit cell is sent as "0". The low byte goes first,
                                   // then the high byte. The row 0 text follows from byte 9 in
@@ -1214,8 +1205,7 @@ namespace PU
                                 else if (State.nNumberSh >= FIRST_ADDRESS_READ_TEXT_NAME_TELEPHONE_PU
                                          && State.nNumberSh < FIRST_ADDRESS_READ_TEXT_NAME_TELEPHONE_PU + 9)
                                 {
-                                  DataGridView dgw = null;
-                                  dgw = ListDataGrid[8];
+                                  DataGridView dgw = ListDataGrid[8];
                                   // Text address offset k is taken from row k + 2 of the grid.
                                   // Rows 0 and 1 hold the text and limit sent with the limit
                                   // address.
@@ -1271,7 +1261,7 @@ namespace PU
                             //было нажато reset
                             if (State.bDefaultConfig || State.bResstDevice)
                             {
-                              if (bEraseRecord)
+                              if (bAccepted)
                               {
                                 //сообщение
                                 Byte[] Array_RESET = new Byte[7];
@@ -1302,7 +1292,7 @@ namespace PU
                             //проверка раннее добавленного объекта при помощи GSM
                             if (State.bGetInfoSystem)
                             {
-                              if (bEraseRecord)
+                              if (bAccepted)
                               {
                                 Byte[] Array_RESET = new Byte[7];
                                 Data.SetDefaultReset(ref Array_RESET, Port.ArrayOk[3]);
