@@ -22,14 +22,14 @@ namespace PU
         private void UpdateStatusKey()
         {
             int i,c,d,j,k,l,g1;
-            CInfoAboutKey key;
-            ParameterKey k1;
+            CInfoAboutKey keys;
+            ParameterKey parameter;
             TypeDeviceInputLineGMPU t;
 
 
-            for (i = 0; i < 36; i++)
+            for (i = 0; i < NUMBER_KEY_PU; i++)
             {
-                if (i < ListData[4])
+                if (i < ListData[INDEX_FOR_AMOUNT_KEY_PU])
                 {
                     dataGridView6.Columns[i].Visible = true;
                 }
@@ -52,7 +52,6 @@ namespace PU
             }
             c = 0;
             d = 0;
-            DescriptionTypDevice des = new DescriptionTypDevice();
             for (j = 1; j < 20; j++)
             {
                 t= Data.GetTypeDeviceInputLinePU(j);
@@ -67,7 +66,7 @@ namespace PU
                 }
                 for (g1 = d; g1 < c; g1++)
                 {
-                    if (g1 < 36)
+                    if (g1 < NUMBER_KEY_PU)
                     {
                         dataGridView6.Columns[g1].HeaderCell.Value = "Блок " + j.ToString() + "\nКлюч " + (g1 + 1).ToString();
                     }
@@ -80,28 +79,28 @@ namespace PU
 
             for (j = 1; j < 20; j++)
             {
-                key = Data.GetTypeKeyForDevice(j);
+                keys = Data.GetTypeKeyForDevice(j);
                 // k counts keys within the current device. It keeps advancing past column 35 so
                 // that indexing stays in step even though those keys are not shown.
-                c += key.Count();
+                c += keys.Count();
                 k = 0;
                 for (l = dd; l < c; l++)
                 {
-                    k1 = key.Get(k);
+                    parameter = keys.Get(k);
 
-                    if (l < 36)
+                    if (l < NUMBER_KEY_PU)
                     {
-                        Data.SetTypeKey(l, k1.Key);
+                        Data.SetTypeKey(l, parameter.Key);
                        
                         // The row above usOffsetForShKeyPU holds the level flag. The 8 rows from
                         // usOffsetForShKeyPU hold the zone links, and hidden rows are written as false.
-                        dataGridView6.Rows[State.usOffsetForShKeyPU - 1].Cells[l].Value = k1.bUpLevel;
+                        dataGridView6.Rows[State.usOffsetForShKeyPU - 1].Cells[l].Value = parameter.bUpLevel;
                        
                         for (g1 = 0; g1 < 8; g1++)
                         {
                             if (dataGridView6.Rows[State.usOffsetForShKeyPU + g1].Cells[l].Visible)
                             {
-                                dataGridView6.Rows[State.usOffsetForShKeyPU + g1].Cells[l].Value = Convert.ToBoolean(k1.CheckZone[g1]);
+                                dataGridView6.Rows[State.usOffsetForShKeyPU + g1].Cells[l].Value = Convert.ToBoolean(parameter.CheckZone[g1]);
                             }
                             else
                             {
@@ -115,7 +114,7 @@ namespace PU
                 dd = c;
             }
 
-            for (j = 0; j < 36; j++)
+            for (j = 0; j < NUMBER_KEY_PU; j++)
             {
                 dataGridView6.Rows[0].Cells[j].Value = Data.GetTypeKeyTextReduction(j);
             }
@@ -126,13 +125,13 @@ namespace PU
         private void UpdateStatusRelay()
         {
             int i, c, d, j, k, l, g;
-            Base.CInfoAboutRelay Key;
-            Base.ParameterRelay uk;
+            Base.CInfoAboutRelay relays;
+            Base.ParameterRelay parameter;
             TypeDeviceInputLineGMPU t;
 
-            for (i = 0; i < 35; i++)
+            for (i = 0; i < NUMBER_RELAY_PU; i++)
             {
-                if (i < ListData[1])
+                if (i < ListData[INDEX_FOR_AMOUNT_RELAY_PU])
                 {
                     dataGridView5.Columns[i].Visible = true;
                 }
@@ -155,7 +154,6 @@ namespace PU
     
             c = 0;
             d = 0;
-            DescriptionTypDevice des = new DescriptionTypDevice();
             for (j = 1; j < 20; j++)
             {
                 t = Data.GetTypeDeviceInputLinePU(j);
@@ -171,7 +169,7 @@ namespace PU
                
                 for (g = d; g < c; g++)
                 {
-                    if (g < 35)
+                    if (g < NUMBER_RELAY_PU)
                     {
 
                         dataGridView5.Columns[g].HeaderCell.Value = "Блок " + j.ToString() + "\nРеле " + (g + 1).ToString();
@@ -184,28 +182,28 @@ namespace PU
 
             for (j = 1; j < 20; j++)
             {
-                Key = Data.GetTypeRelayForDevice(j);
-                c += Key.Count();
+                relays = Data.GetTypeRelayForDevice(j);
+                c += relays.Count();
                 k = 0;
                 for (l = dd; l < c; l++)
                 {
-                    uk = Key.Get(k);
+                    parameter = relays.Get(k);
 
-                    if (l < 35)
+                    if (l < NUMBER_RELAY_PU)
                     {
-                        Data.SetTypeRelay(l, uk.Relay);
+                        Data.SetTypeRelay(l, parameter.Relay);
 
                         // Rows 7, 8 and 9 hold the level flag, delay and value. The zone rows
                         // start at usOffsetForShReleayPU.
-                        dataGridView5.Rows[7].Cells[l].Value = uk.bUpLevel;
+                        dataGridView5.Rows[7].Cells[l].Value = parameter.bUpLevel;
 
-                        dataGridView5.Rows[8].Cells[l].Value = uk.uDelay;
-                        dataGridView5.Rows[9].Cells[l].Value = uk.uValue;
+                        dataGridView5.Rows[8].Cells[l].Value = parameter.uDelay;
+                        dataGridView5.Rows[9].Cells[l].Value = parameter.uValue;
                         for (g = 0; g < 8; g++)
                         {
                             if (dataGridView5.Rows[Base.State.usOffsetForShReleayPU + g].Cells[l].Visible)
                             {
-                                dataGridView5.Rows[Base.State.usOffsetForShReleayPU + g].Cells[l].Value = Convert.ToBoolean(uk.CheckZone[g]);
+                                dataGridView5.Rows[Base.State.usOffsetForShReleayPU + g].Cells[l].Value = Convert.ToBoolean(parameter.CheckZone[g]);
                             }
                             else
                             {
@@ -219,7 +217,7 @@ namespace PU
                 dd = c;
             }
             Data.UpdateStateRelay(dataGridView5,TypeDeviceGM.PU,TypeMAGLine.Serial, 0);
-            for (j = 0; j < 35; j++)
+            for (j = 0; j < NUMBER_RELAY_PU; j++)
             {
                 dataGridView5.Rows[0].Cells[j].Value = Data.GetTypeRelayTextReduction(j);
             }
@@ -236,16 +234,16 @@ namespace PU
               // after "Блок", so for "Блок 12\nРеле 3" it yields " 12", and Convert.ToInt32
               // accepts the leading space. A header in any other shape makes Convert.ToInt32
               // throw.
-              string nums = text.Substring(4, text.LastIndexOf("\n") - 4);
+              string block = text.Substring(4, text.LastIndexOf("\n") - 4);
 
-            string text1 = this.dataGridView5.Rows[m_RowIndex].HeaderCell.Value.ToString();
+            string zoneText = this.dataGridView5.Rows[m_RowIndex].HeaderCell.Value.ToString();
             // The row header must end with "Зона" followed directly by the zone number. Everything
             // after the last "Зона" is parsed as that number.
-            int index = text1.LastIndexOf("Зона") + 4;
-            string nums1 = text1.Substring(index, text1.Length - index);
+            int index = zoneText.LastIndexOf("Зона") + 4;
+            string zone = zoneText.Substring(index, zoneText.Length - index);
 
             // Returns false only when the column's block number equals the row's zone number.
-            if (Convert.ToInt32(nums) == Convert.ToInt32(nums1))
+            if (Convert.ToInt32(block) == Convert.ToInt32(zone))
             {
                 return false;
             }
@@ -256,15 +254,15 @@ namespace PU
         bool AccessCheckForKey()
         {
             string text = dataGridView6.Columns[m_ColumnIndex].HeaderCell.Value.ToString();
-            string nums = text.Substring(4, text.LastIndexOf("\n") - 4);
+            string block = text.Substring(4, text.LastIndexOf("\n") - 4);
 
-            string text1 = dataGridView6.Rows[m_RowIndex].HeaderCell.Value.ToString();
-            int index = text1.LastIndexOf("Зона") + 4;
-            string nums1 = text1.Substring(index, text1.Length - index);
+            string zoneText = dataGridView6.Rows[m_RowIndex].HeaderCell.Value.ToString();
+            int index = zoneText.LastIndexOf("Зона") + 4;
+            string zone = zoneText.Substring(index, zoneText.Length - index);
 
             // When the block matches the zone, only the clicked row is stored and the method
             // reports false.
-            if (Convert.ToInt32(nums) == Convert.ToInt32(nums1))
+            if (Convert.ToInt32(block) == Convert.ToInt32(zone))
             {
                 bool bVal = false;
                 Data.UpdateSettingKey(dataGridView6.Columns[m_ColumnIndex].HeaderCell.Value.ToString(), true, m_RowIndex, 0, ref bVal);
@@ -273,10 +271,10 @@ namespace PU
 
             int nCount = 0;
 
-            // Every cell from row 17 down in this column must hold a bool, because a null value
+            // Every cell from row usOffsetForShKeyPU down in this column must hold a bool, because a null value
             // makes the unboxing cast throw. When exactly 8 of those rows are unchecked, all of
             // them are checked again and stored through UpdateSettingKey.
-            for (int i = 17; i < dataGridView6.RowCount; i++)
+            for (int i = State.usOffsetForShKeyPU; i < dataGridView6.RowCount; i++)
             {
                 if (!(bool)dataGridView6.Rows[i].Cells[m_ColumnIndex].Value)
                 {
@@ -285,7 +283,7 @@ namespace PU
             }
             if (nCount == 8)
             {
-                for (int i = 17; i < dataGridView6.RowCount; i++)
+                for (int i = State.usOffsetForShKeyPU; i < dataGridView6.RowCount; i++)
                 {
                     bool bVal = false;
                    dataGridView6.Rows[i].Cells[m_ColumnIndex].Value = true;
@@ -299,18 +297,18 @@ namespace PU
         /// <summary>
         /// 
         /// </summary>
-        /// <param name="TexForChange"></param>
+        /// <param name="toolStrip"></param>
         /// <param name="moreText"></param>
         /// <param name="form"></param>
         /// <param name="nIndex"></param>
-        private void AutoStartDialogOrUpdate(ToolStrip TexForChange, string moreText, Form1 form, int nIndex = 2)
+        private void AutoStartDialogOrUpdate(ToolStrip toolStrip, string moreText, Form1 form, int nIndex = 2)
         {
             // Called from a non-UI thread, this re-enters itself on the ToolStrip's UI thread.
             // Only nIndex 2 triggers the reset, and only while no window is open.
-            if (TexForChange.InvokeRequired)
+            if (toolStrip.InvokeRequired)
             {
                 OnToolStrip autoUp = new OnToolStrip(AutoStartDialogOrUpdate);
-                TexForChange.Invoke(autoUp, new object[] { TexForChange, moreText, form, nIndex });
+                toolStrip.Invoke(autoUp, new object[] { toolStrip, moreText, form, nIndex });
             }
             else
             {
@@ -346,9 +344,7 @@ namespace PU
             dataGridView5.Visible = false;
             dataGridView6.Visible = false;
 
-            TreeNode SelectNode;
-            SelectNode = treeView1.TopNode;
-            treeView1.SelectedNode = SelectNode;
+            treeView1.SelectedNode = treeView1.TopNode;
             treeView1.Select();
 
             // Resets to defaults before the auto-dial items are removed and the load dialog is
@@ -358,7 +354,7 @@ namespace PU
            
             
 
-            State.m_nMaxRowsSaveOrLoadConfig = 225; //225
+            State.m_nMaxRowsSaveOrLoadConfig = 225;
             ReadConfig = new DialogMessage();
             ReadConfig.progressBar1.Step = 1;
             ReadConfig.progressBar1.Maximum = 100;
@@ -435,13 +431,13 @@ namespace PU
        
         private void splitContainer1_SplitterMoved(object sender, SplitterEventArgs e)
         {
-            SplitContainer aaa = (SplitContainer)sender;
+            SplitContainer split = (SplitContainer)sender;
 
             // Reads the non-public field resizeCalled of the framework's SplitContainer. When it
             // is false, or the framework has no such field (Mono), the splitter was dragged
             // directly, so the new position becomes the one to keep.
-            FieldInfo isResizeCalled = aaa.GetType().GetField("resizeCalled", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public);
-            if (isResizeCalled == null || (bool)isResizeCalled.GetValue(aaa) == false)
+            FieldInfo isResizeCalled = split.GetType().GetField("resizeCalled", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public);
+            if (isResizeCalled == null || (bool)isResizeCalled.GetValue(split) == false)
             {
                 m_nSplitPixel = e.SplitX;
                 return;
@@ -451,7 +447,7 @@ namespace PU
             // not move the splitter, so the saved distance is put back.
             if (m_bResizeUser == false)
             {
-                aaa.SplitterDistance = m_nSplitPixel;
+                split.SplitterDistance = m_nSplitPixel;
                 return;
             }
 
@@ -464,9 +460,9 @@ namespace PU
                 return;
             }
             // Indices of -1 mean a header was clicked last, and nothing is cleared.
-            ListDataGrid[3].Rows[m_RowIndex].Cells[m_ColumnIndex].Value = null;
+            ListDataGrid[ThreeColumnDataGridView].Rows[m_RowIndex].Cells[m_ColumnIndex].Value = null;
             // Repaints the cell so the cleared value shows at once.
-            ListDataGrid[3].UpdateCellValue(m_ColumnIndex, m_RowIndex);
+            ListDataGrid[ThreeColumnDataGridView].UpdateCellValue(m_ColumnIndex, m_RowIndex);
         }
 
         private void dataGridView4_CellMouseClick(object sender, DataGridViewCellMouseEventArgs e)
@@ -556,9 +552,7 @@ namespace PU
             treeView1.Nodes.RemoveAt(treeView1.Nodes.Count - 1);
             if (bDefault)
             {
-                TreeNode SelectNode;
-                SelectNode = treeView1.TopNode;
-                treeView1.SelectedNode = SelectNode;
+                treeView1.SelectedNode = treeView1.TopNode;
                 treeView1.Select();
             }
 
@@ -612,10 +606,10 @@ namespace PU
                     if(m_RowIndex==4|| m_RowIndex == 19)k = 0 ;
                     bool bOff= false;
                     int nCount = 0, nCountOn = 0;
-                    bool bValFor4 = (bool)dataGridView8.Rows[19].Cells[m_ColumnIndex].Value;
-                    bool bVal3for4 = (bool)dataGridView8.Rows[4].Cells[m_ColumnIndex].Value;
-                    // Toggles the clicked cell. val holds the new value, while bValFor4 and
-                    // bVal3for4 above still hold the group rows' values from before the click.
+                    bool bControlAllZones = (bool)dataGridView8.Rows[19].Cells[m_ColumnIndex].Value;
+                    bool bAlertAllZones = (bool)dataGridView8.Rows[4].Cells[m_ColumnIndex].Value;
+                    // Toggles the clicked cell. val holds the new value, while bControlAllZones and
+                    // bAlertAllZones above still hold the group rows' values from before the click.
                     object val = dataGridView8.Rows[m_RowIndex].Cells[m_ColumnIndex].Value = !(bool)dataGridView8.Rows[m_RowIndex].Cells[m_ColumnIndex].Value;
                     int i;
                     // Rows 5–12 belong to group row 4, and rows 20–27 belong to group row 19. The
@@ -642,11 +636,11 @@ namespace PU
                         }
                     }
                     // If any child row is unchecked, its group row is cleared.
-                    if (bOff) { if (bValFor4 && m_RowIndex > 18) dataGridView8.Rows[19].Cells[m_ColumnIndex].Value = false; }
-                    if (bOff) { if (bVal3for4 && m_RowIndex > 3 && m_RowIndex < 13) dataGridView8.Rows[4].Cells[m_ColumnIndex].Value = false; }
+                    if (bOff) { if (bControlAllZones && m_RowIndex > 18) dataGridView8.Rows[19].Cells[m_ColumnIndex].Value = false; }
+                    if (bOff) { if (bAlertAllZones && m_RowIndex > 3 && m_RowIndex < 13) dataGridView8.Rows[4].Cells[m_ColumnIndex].Value = false; }
               
-                    if ((nCount == nCountOn) && !bValFor4 && m_RowIndex > 18 ) dataGridView8.Rows[19].Cells[m_ColumnIndex].Value = true;
-                    if ((nCount == nCountOn) && !bVal3for4 && m_RowIndex > 3 && m_RowIndex < 13) dataGridView8.Rows[4].Cells[m_ColumnIndex].Value = true;//нужно ставить галочку, ели выбрали все галочки
+                    if ((nCount == nCountOn) && !bControlAllZones && m_RowIndex > 18 ) dataGridView8.Rows[19].Cells[m_ColumnIndex].Value = true;
+                    if ((nCount == nCountOn) && !bAlertAllZones && m_RowIndex > 3 && m_RowIndex < 13) dataGridView8.Rows[4].Cells[m_ColumnIndex].Value = true;//нужно ставить галочку, ели выбрали все галочки
 
                     // k is 0 only for the group rows 4 and 19, so only they push their value down
                     // to their 8 child rows. Hidden children are always set to false. For any
@@ -688,13 +682,13 @@ namespace PU
                 return;
             }
             DialogInfo Info=new DialogInfo();
-            InfoDevice aaa = InfoAboutDevice.GetAllInfoAboutDevice();
+            InfoDevice device = InfoAboutDevice.GetAllInfoAboutDevice();
         	Info.label7.Text=InfoAboutDevice.GetNameDeviceText();
-            Info.label8.Text=aaa.nCounterSh.ToString();
-            Info.label9.Text=aaa.nNumberRevisionProgramSoft.ToString();
-            Info.label10.Text=aaa.nNumberProgramSoft.ToString();
-            Info.label11.Text=aaa.nNumberRevisionDevice.ToString();
-            Info.label12.Text=aaa.nNumberRevisionHardware.ToString();
+            Info.label8.Text=device.nCounterSh.ToString();
+            Info.label9.Text=device.nNumberRevisionProgramSoft.ToString();
+            Info.label10.Text=device.nNumberProgramSoft.ToString();
+            Info.label11.Text=device.nNumberRevisionDevice.ToString();
+            Info.label12.Text=device.nNumberRevisionHardware.ToString();
 
             Info.ShowDialog();
             Info.Dispose();
