@@ -24,9 +24,9 @@ namespace PU
       try
       {
         int nLen = 0;
-        // m_bExit is a field, not a local. Every path that must wait for more bytes sets it to
+        // m_bParseMore is a field, not a local. Every path that must wait for more bytes sets it to
         // false, and the do/while below stops on that.
-        m_bExit = true;
+        m_bParseMore = true;
         int nCountReadByte = 0;
 
         //no read
@@ -82,8 +82,8 @@ namespace PU
           CError.WriteRecivelFile(str);
         }
 
-        // A continue inside this loop jumps to the while test. With m_bExit true, the buffer is
-        // parsed again from its head. With m_bExit false, the handler returns and waits for more
+        // A continue inside this loop jumps to the while test. With m_bParseMore true, the buffer is
+        // parsed again from its head. With m_bParseMore false, the handler returns and waits for more
         // data.
         do
         {
@@ -1319,19 +1319,19 @@ namespace PU
                           {
                             // The frame is not complete yet. Its bytes are kept and the loop stops
                             // until the next DataReceived event.
-                            m_bExit = false;
+                            m_bParseMore = false;
                             continue;
                           }
                         }//if (ReadInfo[4] >= 0)
                         else
                         {
-                          m_bExit = false;
+                          m_bParseMore = false;
                           continue;
                         }
                       }//if (ReadInfo.Count > 4)
                       else
                       {
-                        m_bExit = false;
+                        m_bParseMore = false;
                         continue;
                       }
                     }//if (0 == ReadInfo[2])
@@ -1360,7 +1360,7 @@ namespace PU
                   }//if (ReadInfo.Count > 2)
                   else
                   {
-                    m_bExit = false;
+                    m_bParseMore = false;
                     continue;
                   }
                 }
@@ -1380,18 +1380,18 @@ namespace PU
                     else
                     {
                       ReadInfo.Clear();
-                      m_bExit = false;
+                      m_bParseMore = false;
                     }
                   }
                   else
                   {
-                    m_bExit = false;
+                    m_bParseMore = false;
                   }
                 }//если пакет не для этой программы
               }//if (ReadInfo.Count > 1)
               else
               {
-                m_bExit = false;
+                m_bParseMore = false;
               }
             }
             else //нет 170 в начале
@@ -1404,16 +1404,16 @@ namespace PU
               }
               else
               {
-                m_bExit = false;
+                m_bParseMore = false;
               }
             }
           }//if (ReadInfo.Count > 0)
           else
           {
-            m_bExit = false;
+            m_bParseMore = false;
           }
 
-        } while (m_bExit);
+        } while (m_bParseMore);
 
       }
       catch (Exception exp)

@@ -44,9 +44,9 @@ namespace PU
     private Interface Control = new BaseWinForm.Interface();
 
     /// <summary>
-    /// Если TRUE форма закрывается
+    /// Если TRUE разбор принятых байтов продолжается
     /// </summary>
-    private bool m_bExit = true;
+    private bool m_bParseMore = true;
     
     /// <summary>
     /// Размер таблицы SH
