@@ -271,9 +271,9 @@ namespace PU
 
             int nCount = 0;
 
-            // Every cell from row usOffsetForShKeyPU down in this column must hold a bool, because a null value
-            // makes the unboxing cast throw. When exactly 8 of those rows are unchecked, all of
-            // them are checked again and stored through UpdateSettingKey.
+            // Every cell from row usOffsetForShKeyPU down in this column must hold a bool, because a
+            // null value makes the unboxing cast throw. When exactly 8 of those rows are unchecked,
+            // all of them are checked again and stored through UpdateSettingKey.
             for (int i = State.usOffsetForShKeyPU; i < dataGridView6.RowCount; i++)
             {
                 if (!(bool)dataGridView6.Rows[i].Cells[m_ColumnIndex].Value)
